@@ -1,0 +1,66 @@
+using UnityEngine;
+using System.Collections;
+using System.IO;
+
+public class HiddenObjectLevelDefinition : MonoBehaviour
+{
+	/// <summary>
+	/// Reads the level file from a project path relative to the working directory, so it resolves
+	/// only where the Assets folder sits there.
+	/// </summary>
+	public static void LoadDefinitions()
+	{
+		StreamReader r = new StreamReader("Assets/Resources/xml/hidden_object_levels.json");
+
+		Hashtable h;
+		// MiniJSON yields Hashtable for objects, ArrayList for arrays and double for numbers,
+		// hence the casts below.
+		h  = (Hashtable) MiniJSON.jsonDecode(r.ReadToEnd());
+
+		r.Close();
+		
+		foreach(DictionaryEntry entry in h )
+		{ 
+			Debug.Log ("Level: " + entry.Key);
+			
+			Hashtable levelTable = (Hashtable)entry.Value;
+			
+			ArrayList slotsList = (ArrayList) levelTable["slots"];
+			
+			for(int i = 0; i < slotsList.Count; i ++)
+			{
+				Hashtable slot = (Hashtable) slotsList[i];
+				
+				// Numbers arrive boxed as double and must be unboxed as double before narrowing; a
+				// direct (float) cast on the object would throw.
+				float slotX = (float)(double)slot["x"];
+				float slotY = (float)(double)slot["y"];
+				int slotDepth = (int)(double)slot["depth"];
+				
+				ArrayList allowedObjectsList = (ArrayList) slot["allowedObjects"];
+				
+				for(int j = 0; j < allowedObjectsList.Count; j ++)
+				{
+				
+				}		
+			}
+			
+			// "images" is optional per level, while "slots" is read unconditionally and a level
+			// without it fails.
+			if(levelTable.Contains("images"))
+			{
+				ArrayList imagesList = (ArrayList) levelTable["images"];
+				
+				for(int i = 0; i < imagesList.Count; i ++)
+				{
+					Hashtable imageHashTable = (Hashtable) imagesList[i];
+					
+					string filename = (string) imageHashTable["filename"];
+					float imageX = (float)(double) imageHashTable["x"];
+					float imageY = (float)(double) imageHashTable["y"];
+					int imageDepth = (int)(double) imageHashTable["depth"];
+				}
+			}
+		}
+	}
+}

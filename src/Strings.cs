@@ -1,0 +1,48 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.Xml;
+
+public class Strings : MonoBehaviour
+{
+	private static Dictionary<string, string> m_dictionary = new Dictionary<string, string>();
+
+	public static string Get(string key)
+	{
+		if (m_dictionary.ContainsKey(key))
+		{
+			// The literal sequence backslash-n and the tag <br> both become real newlines.
+			return m_dictionary[key].Replace("\\n", "\n").Replace ("<br>", "\n");
+		}
+	
+		// A missing key gives an empty string, not an error.
+		return string.Empty;
+	}
+	
+	public static void Parse(string path)
+	{
+		// Find the XML data file.
+		TextAsset data = Resources.Load(path) as TextAsset;
+
+		// Parse the data as XML.
+		XmlDocument doc = new XmlDocument();
+		// With no resolver, external entities and DTDs are not fetched.
+		doc.XmlResolver = null;
+		// If the resource is missing, data is null and this line throws.
+		doc.LoadXml(data.text);
+		XmlElement el  = doc.DocumentElement;
+		int count = el.ChildNodes.Count;
+
+		for (int i = 0; i < count; ++i)
+		{
+			XmlNode node = el.ChildNodes[i];
+			if (m_dictionary.ContainsKey(node.Name))
+			{
+				Debug.LogError("Attempted to add duplicate string: " + node.Name);
+				// Stops at the first duplicate. Earlier nodes stay added and later nodes in this
+				// file are dropped.
+				return;
+			}
+			m_dictionary.Add(node.Name, node.InnerText);
+		}
+	}
+}
