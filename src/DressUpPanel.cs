@@ -93,6 +93,13 @@ public class DressUpPanel : MonoBehaviour
 			// button's Index.
 			garmentButton.Button.onClick.AddListener(() => { OnGarmentButtonClicked(garmentButton.Index); });
 		}
+		
+		int numCharacterButtons = m_characterButtons.Count;
+		for(int i = 0; i < numCharacterButtons; i++)
+		{
+			DressUpCharacterButton characterButton = m_characterButtons[i];
+			characterButton.Button.onClick.AddListener(() => { SetCurrentCharacter(characterButton.CharacterName); });
+		}
 	}
 	
 	private void OnEnable()

@@ -1,11 +1,11 @@
 using UnityEngine;
 
-public class GameUtils {
+public static class GameUtils {
 
     /// <summary>
     /// Replaces each %PuppyName% token with the current puppy name and leaves other text unchanged.
     /// </summary>
-    public static string ReplaceGameValuesInString(string text) {
+    public static string ReplaceGameValuesInString(this string text) {
         text = text.Replace("%PuppyName%", GameStateManager.Instance.PuppyName);
         return text;
     }

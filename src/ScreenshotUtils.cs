@@ -24,5 +24,6 @@ public class ScreenshotUtils : MonoBehaviour
             LastScreenshot = null;
         }
         LastScreenshot = tex;
+        System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, filename), tex.EncodeToPNG());
 	}
 }

@@ -24,6 +24,10 @@ namespace UnityEngine
 		/// </summary>
 		public static void Step()
 		{
+			if (WWW.s_pending > 0)
+			{
+				System.Threading.Thread.Sleep((int)(FrameTime * 1000));
+			}
 			Time.Advance();
 			Input.Edges();
 			Application.RunSceneLoads();

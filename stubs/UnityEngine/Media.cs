@@ -149,12 +149,15 @@ namespace UnityEngine
 	{
 		private static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		private volatile bool m_done;
+		// Requests in flight; while any is, frames keep to real time as they do in the engine.
+		internal static int s_pending;
 
 		public WWW(string url) : this(url, null) { }
 
 		public WWW(string url, WWWForm form)
 		{
 			this.url = url;
+			System.Threading.Interlocked.Increment(ref s_pending);
 			Task.Run(async () =>
 			{
 				try
@@ -173,6 +176,7 @@ namespace UnityEngine
 					bytes = new byte[0];
 				}
 				m_done = true;
+				System.Threading.Interlocked.Decrement(ref s_pending);
 			});
 		}
 

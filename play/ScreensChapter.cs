@@ -1,0 +1,104 @@
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Chapter and page selection, the puppy-naming story, the end of the game, and the preload
+/// scene's expansion download panel.
+/// </summary>
+public static partial class MainScene
+{
+	static partial void BuildChapterScreens(Transform canvas)
+	{
+		ChapterSelectPanel chapterSelect = Build.Panel<ChapterSelectPanel>("ChapterSelectPanel", canvas);
+		Build.Node("art", chapterSelect.transform, typeof(Image), typeof(CodeScrollAnimation));
+		Transform chapterButtons = Build.Node("chapterButtons", chapterSelect.transform).transform;
+		for (int i = 0; i < 6; i++)
+		{
+			GameObject button = Build.Node("chapter" + (i + 1), chapterButtons, typeof(Image), typeof(Button));
+			Build.Text("text", button.transform);
+			Build.Image("lock", button.transform);
+			ChapterButton chapterButton = button.AddComponent<ChapterButton>();
+			Build.Set(chapterButton, "m_chapterIndex", i);
+			Build.Wire(chapterButton);
+		}
+		ChapterMenuButton("backButton", chapterSelect.transform, "MENU_BACK");
+		ChapterMenuButton("cluebookButton", chapterSelect.transform, "MENU_CLUEBOOK");
+		ChapterMenuButton("optionsButton", chapterSelect.transform, "MENU_OPTIONS");
+		ChapterMenuButton("charmsButton", chapterSelect.transform, "MENU_CHARMS");
+		Build.Wire(chapterSelect);
+
+		PageSelectPanel pageSelect = Build.Panel<PageSelectPanel>("PageSelectPanel", canvas);
+		Build.Text("chapterText", pageSelect.transform);
+		Transform pageButtons = Build.Node("pageButtons", pageSelect.transform).transform;
+		for (int i = 0; i < 6; i++)
+		{
+			Build.Button("page" + (i + 1), pageButtons, (i + 1).ToString());
+		}
+		ChapterMenuButton("backButton", pageSelect.transform, "MENU_BACK");
+		Build.Wire(pageSelect);
+
+		StoryPanel story = Build.Panel<StoryPanel>("StoryPanel", canvas);
+		ChapterLabel("text", story.transform, "STORY_PUPPY_INTRO");
+		ChapterMenuButton("continueButton", story.transform, "MENU_CONTINUE");
+		Build.Wire(story);
+
+		NamePanel<NamePuppyPanel>("NamePuppyPanel", canvas, "NAME_PUPPY_PROMPT");
+		NamePanel<NamePlayerPanel>("NamePlayerPanel", canvas, "NAME_PLAYER_PROMPT");
+
+		GameCompletePanel complete = Build.Panel<GameCompletePanel>("GameCompletePanel", canvas);
+		ChapterLabel("title", complete.transform, "GAME_COMPLETE_TITLE");
+		Build.Text("nameText", complete.transform);
+		Transform buttons = Build.Node("hideForSnapshot", complete.transform).transform;
+		ChapterOnClick(ChapterMenuButton("nextButton", buttons, "MENU_NEXT"), complete, "OnNextButtonClick");
+		ChapterOnClick(ChapterMenuButton("snapshotButton", buttons, "MENU_PHOTO"), complete, "OnSnapshotButtonClick");
+		Build.Wire(complete);
+	}
+
+	/// <summary>
+	/// The expansion download panel waits inactive until PreloadPanel shows it.
+	/// </summary>
+	static partial void BuildPreloadScreens(Transform canvas, PreloadPanel preload)
+	{
+		GameObject panel = Build.Node("ObbDownloadPanel", canvas);
+		panel.SetActive(false);
+		Build.Text("text", panel.transform, "Downloading game data...");
+		Build.Set(preload, "m_ObbDownloadPanel", panel.AddComponent<ObbDownloadPanel>());
+	}
+
+	private static void NamePanel<T>(string name, Transform canvas, string promptId) where T : Component
+	{
+		T panel = Build.Panel<T>(name, canvas);
+		ChapterLabel("prompt", panel.transform, promptId);
+		Build.Input("nameInput", panel.transform);
+		ChapterMenuButton("confirmButton", panel.transform, "MENU_OK");
+		Build.Wire(panel);
+	}
+
+	/// <summary>
+	/// A fixed label showing a string id.
+	/// </summary>
+	private static Text ChapterLabel(string name, Transform parent, string stringId)
+	{
+		Text text = Build.Text(name, parent);
+		Build.Set(text.gameObject.AddComponent<LocalizedText>(), "m_stringId", stringId);
+		return text;
+	}
+
+	private static Button ChapterMenuButton(string name, Transform parent, string stringId)
+	{
+		Button button = Build.Button(name, parent);
+		ChapterLabel("label", button.transform, stringId);
+		return button;
+	}
+
+	/// <summary>
+	/// A click listener on a method by name, as the engine's inspector would serialize it (it may be
+	/// private).
+	/// </summary>
+	private static void ChapterOnClick(Button button, Component target, string method)
+	{
+		MethodInfo info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		button.onClick.AddListener(() => info.Invoke(target, null));
+	}
+}
