@@ -180,7 +180,7 @@ namespace UnityEngine
 				bool engine = type.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!engine && (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || !Serialized(f.FieldType)))
+					if (!engine && (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || !Serialized(f.FieldType)))
 					{
 						continue;
 					}
@@ -247,7 +247,7 @@ namespace UnityEngine
 				}
 				return list;
 			}
-			if (!(type.IsValueType || type.IsSerializable) || type.Namespace != null && type.Namespace.StartsWith("System"))
+			if (!(type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false)) || type.Namespace != null && type.Namespace.StartsWith("System"))
 			{
 				return v;
 			}
