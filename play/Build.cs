@@ -40,6 +40,36 @@ public static class Build
 		return label;
 	}
 
+	/// <summary>
+	/// A fixed label showing a string id.
+	/// </summary>
+	public static Text Label(string name, Transform parent, string stringId)
+	{
+		Text text = Text(name, parent);
+		Set(text.gameObject.AddComponent<LocalizedText>(), "m_stringId", stringId);
+		return text;
+	}
+
+	/// <summary>
+	/// A button whose label is a fixed string id.
+	/// </summary>
+	public static Button MenuButton(string name, Transform parent, string stringId)
+	{
+		Button button = Button(name, parent);
+		Label("label", button.transform, stringId);
+		return button;
+	}
+
+	/// <summary>
+	/// A sprite on a blank texture that carries the name.
+	/// </summary>
+	public static Sprite Sprite(string name, int width, int height)
+	{
+		Texture2D texture = new Texture2D(width, height);
+		texture.name = name;
+		return UnityEngine.Sprite.Create(texture, new Rect(0f, 0f, width, height), new Vector2(0.5f, 0.5f));
+	}
+
 	public static Image Image(string name, Transform parent)
 	{
 		return Add<Image>(name, parent);

@@ -22,10 +22,10 @@ public static partial class MainScene
 			Build.Set(chapterButton, "m_chapterIndex", i);
 			Build.Wire(chapterButton);
 		}
-		ChapterMenuButton("backButton", chapterSelect.transform, "MENU_BACK");
-		ChapterMenuButton("cluebookButton", chapterSelect.transform, "MENU_CLUEBOOK");
-		ChapterMenuButton("optionsButton", chapterSelect.transform, "MENU_OPTIONS");
-		ChapterMenuButton("charmsButton", chapterSelect.transform, "MENU_CHARMS");
+		Build.MenuButton("backButton", chapterSelect.transform, "MENU_BACK");
+		Build.MenuButton("cluebookButton", chapterSelect.transform, "MENU_CLUEBOOK");
+		Build.MenuButton("optionsButton", chapterSelect.transform, "MENU_OPTIONS");
+		Build.MenuButton("charmsButton", chapterSelect.transform, "MENU_CHARMS");
 		Build.Wire(chapterSelect);
 
 		PageSelectPanel pageSelect = Build.Panel<PageSelectPanel>("PageSelectPanel", canvas);
@@ -35,23 +35,23 @@ public static partial class MainScene
 		{
 			Build.Button("page" + (i + 1), pageButtons, (i + 1).ToString());
 		}
-		ChapterMenuButton("backButton", pageSelect.transform, "MENU_BACK");
+		Build.MenuButton("backButton", pageSelect.transform, "MENU_BACK");
 		Build.Wire(pageSelect);
 
 		StoryPanel story = Build.Panel<StoryPanel>("StoryPanel", canvas);
-		ChapterLabel("text", story.transform, "STORY_PUPPY_INTRO");
-		ChapterMenuButton("continueButton", story.transform, "MENU_CONTINUE");
+		Build.Label("text", story.transform, "STORY_PUPPY_INTRO");
+		Build.MenuButton("continueButton", story.transform, "MENU_CONTINUE");
 		Build.Wire(story);
 
 		NamePanel<NamePuppyPanel>("NamePuppyPanel", canvas, "NAME_PUPPY_PROMPT");
 		NamePanel<NamePlayerPanel>("NamePlayerPanel", canvas, "NAME_PLAYER_PROMPT");
 
 		GameCompletePanel complete = Build.Panel<GameCompletePanel>("GameCompletePanel", canvas);
-		ChapterLabel("title", complete.transform, "GAME_COMPLETE_TITLE");
+		Build.Label("title", complete.transform, "GAME_COMPLETE_TITLE");
 		Build.Text("nameText", complete.transform);
 		Transform buttons = Build.Node("hideForSnapshot", complete.transform).transform;
-		ChapterOnClick(ChapterMenuButton("nextButton", buttons, "MENU_NEXT"), complete, "OnNextButtonClick");
-		ChapterOnClick(ChapterMenuButton("snapshotButton", buttons, "MENU_PHOTO"), complete, "OnSnapshotButtonClick");
+		ChapterOnClick(Build.MenuButton("nextButton", buttons, "MENU_NEXT"), complete, "OnNextButtonClick");
+		ChapterOnClick(Build.MenuButton("snapshotButton", buttons, "MENU_PHOTO"), complete, "OnSnapshotButtonClick");
 		Build.Wire(complete);
 	}
 
@@ -69,27 +69,10 @@ public static partial class MainScene
 	private static void NamePanel<T>(string name, Transform canvas, string promptId) where T : Component
 	{
 		T panel = Build.Panel<T>(name, canvas);
-		ChapterLabel("prompt", panel.transform, promptId);
+		Build.Label("prompt", panel.transform, promptId);
 		Build.Input("nameInput", panel.transform);
-		ChapterMenuButton("confirmButton", panel.transform, "MENU_OK");
+		Build.MenuButton("confirmButton", panel.transform, "MENU_OK");
 		Build.Wire(panel);
-	}
-
-	/// <summary>
-	/// A fixed label showing a string id.
-	/// </summary>
-	private static Text ChapterLabel(string name, Transform parent, string stringId)
-	{
-		Text text = Build.Text(name, parent);
-		Build.Set(text.gameObject.AddComponent<LocalizedText>(), "m_stringId", stringId);
-		return text;
-	}
-
-	private static Button ChapterMenuButton(string name, Transform parent, string stringId)
-	{
-		Button button = Build.Button(name, parent);
-		ChapterLabel("label", button.transform, stringId);
-		return button;
 	}
 
 	/// <summary>

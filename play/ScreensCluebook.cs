@@ -73,9 +73,9 @@ public static partial class MainScene
 		Transform container = Build.Node("container", panel.transform).transform;
 
 		Transform tabButtons = Build.Node("tabButtons", container).transform;
-		Button suspectsTabButton = CluebookButton("suspectsTabButton", tabButtons, "CLUEBOOK_TAB_SUSPECTS");
-		Button cluesTabButton = CluebookButton("cluesTabButton", tabButtons, "CLUEBOOK_TAB_CLUES");
-		Button programmingTabButton = CluebookButton("programmingTabButton", tabButtons, "CLUEBOOK_TAB_PROGRAMMING");
+		Button suspectsTabButton = Build.MenuButton("suspectsTabButton", tabButtons, "CLUEBOOK_TAB_SUSPECTS");
+		Button cluesTabButton = Build.MenuButton("cluesTabButton", tabButtons, "CLUEBOOK_TAB_CLUES");
+		Button programmingTabButton = Build.MenuButton("programmingTabButton", tabButtons, "CLUEBOOK_TAB_PROGRAMMING");
 
 		// Suspects: name, two pictures, paging arrows and the new-suspect banner.
 		CluebookPanelSuspectsTab suspectsTab = Build.Add<CluebookPanelSuspectsTab>("suspectsTab", container);
@@ -86,7 +86,7 @@ public static partial class MainScene
 		Build.Button("nextButton", suspectsTab.transform, ">");
 		Build.Button("previousButton", suspectsTab.transform, "<");
 		GameObject newSuspect = Build.Node("newSuspectContainer", suspectsTab.transform);
-		CluebookLabel("newSuspectText", Build.Node("banner", newSuspect.transform, typeof(Animation)).transform, "CLUEBOOK_NEW_SUSPECT");
+		Build.Label("newSuspectText", Build.Node("banner", newSuspect.transform, typeof(Animation)).transform, "CLUEBOOK_NEW_SUSPECT");
 		Build.Wire(suspectsTab);
 
 		// Clues: the page's clue pictures over the layout, page header and arrows.
@@ -100,7 +100,7 @@ public static partial class MainScene
 		// Puppy training: portrait, rename, the five training levels with their alerts.
 		CluebookPanelPuppyTab puppyTab = Build.Add<CluebookPanelPuppyTab>("programmingTab", container);
 		Build.Add<SpineToImage>("puppyPortrait", puppyTab.transform);
-		CluebookButton("renameButton", puppyTab.transform, "CLUEBOOK_RENAME_PUPPY").onClick.AddListener(puppyTab.OnRenamePuppyButtonClick);
+		Build.MenuButton("renameButton", puppyTab.transform, "CLUEBOOK_RENAME_PUPPY").onClick.AddListener(puppyTab.OnRenamePuppyButtonClick);
 		Transform levels = Build.Node("levelButtons", puppyTab.transform).transform;
 		for (int level = 1; level <= 5; level++)
 		{
@@ -117,9 +117,9 @@ public static partial class MainScene
 		Build.Button("nextButton", puppyTab.transform, ">");
 		Build.Wire(puppyTab);
 
-		Text puppyName = CluebookLabel("puppyNameText", Build.Node("puppyName", container).transform, "CLUEBOOK_PUPPY_NAME");
-		CluebookButton("closeButton", container, "CLUEBOOK_CLOSE");
-		CluebookButton("continueButton", container, "CLUEBOOK_CONTINUE");
+		Text puppyName = Build.Label("puppyNameText", Build.Node("puppyName", container).transform, "CLUEBOOK_PUPPY_NAME");
+		Build.MenuButton("closeButton", container, "CLUEBOOK_CLOSE");
+		Build.MenuButton("continueButton", container, "CLUEBOOK_CONTINUE");
 		CluebookPopupQueue popupQueue = Build.Add<CluebookPopupQueue>("popupQueue", container);
 
 		Build.Set(cluesTab, "m_popupQueue", popupQueue);
@@ -154,7 +154,7 @@ public static partial class MainScene
 		Build.Text("pageText", panel.transform);
 		Build.Node("clueSlotParent", panel.transform);
 		Build.Node("clueButtonParent", panel.transform).transform.localPosition = new Vector3(0f, -300f, 0f);
-		CluebookButton("skipButton", panel.transform, "CLUEBOOK_SKIP");
+		Build.MenuButton("skipButton", panel.transform, "CLUEBOOK_SKIP");
 		Build.Add<CluebookPopupQueue>("clueBookPopupQueue", panel.transform);
 		Build.Set(panel, "m_undiscoveredMaterial", UndiscoveredMaterial());
 		Build.Wire(panel);
@@ -186,7 +186,7 @@ public static partial class MainScene
 		Build.Button("advanceButton", dialogueBox.transform, ">").transform.localPosition = new Vector3(560f, 0f, 0f);
 		Build.Wire(dialogueBox);
 
-		CluebookButton("skipButton", panel.transform, "CUTSCENE_SKIP").transform.localPosition = new Vector3(560f, 320f, 0f);
+		Build.MenuButton("skipButton", panel.transform, "CUTSCENE_SKIP").transform.localPosition = new Vector3(560f, 320f, 0f);
 		Build.Wire(panel);
 	}
 
@@ -202,17 +202,4 @@ public static partial class MainScene
 	/// <summary>
 	/// A button whose fixed label shows a string id.
 	/// </summary>
-	private static Button CluebookButton(string name, Transform parent, string stringId)
-	{
-		Button button = Build.Button(name, parent);
-		CluebookLabel("label", button.transform, stringId);
-		return button;
-	}
-
-	private static Text CluebookLabel(string name, Transform parent, string stringId)
-	{
-		Text text = Build.Text(name, parent);
-		Build.Set(text.gameObject.AddComponent<LocalizedText>(), "m_stringId", stringId);
-		return text;
-	}
 }

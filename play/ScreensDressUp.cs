@@ -21,7 +21,7 @@ public static partial class MainScene
 		Transform characterButtons = Build.Node("characterButtons", dressUp.transform).transform;
 		foreach (Character.CharacterName name in new[] { Character.CharacterName.Nancy, Character.CharacterName.Bess, Character.CharacterName.George })
 		{
-			Button button = ChapterMenuButton(name.ToString().ToLower() + "Button", characterButtons, "CHARACTER_NAME_" + name.ToString().ToUpper());
+			Button button = Build.MenuButton(name.ToString().ToLower() + "Button", characterButtons, "CHARACTER_NAME_" + name.ToString().ToUpper());
 			DressUpCharacterButton characterButton = button.gameObject.AddComponent<DressUpCharacterButton>();
 			Build.Set(characterButton, "m_characterName", name);
 			DressUpSelection(characterButton, button);
@@ -34,12 +34,12 @@ public static partial class MainScene
 			Build.Set(garmentButton, "m_index", i);
 			DressUpSelection(garmentButton, button);
 		}
-		ChapterMenuButton("optionsButton", dressUp.transform, "MENU_OPTIONS");
-		ChapterMenuButton("backButton", dressUp.transform, "MENU_BACK");
-		ChapterMenuButton("doneButton", dressUp.transform, "MENU_DONE");
+		Build.MenuButton("optionsButton", dressUp.transform, "MENU_OPTIONS");
+		Build.MenuButton("backButton", dressUp.transform, "MENU_BACK");
+		Build.MenuButton("doneButton", dressUp.transform, "MENU_DONE");
 		GameObject tutorial = Build.Node("tutorial", dressUp.transform);
-		ChapterLabel("text", tutorial.transform, "DRESS_UP_TUTORIAL");
-		ChapterMenuButton("closeButton", tutorial.transform, "MENU_CLOSE").onClick.AddListener(dressUp.HideTutorial);
+		Build.Label("text", tutorial.transform, "DRESS_UP_TUTORIAL");
+		Build.MenuButton("closeButton", tutorial.transform, "MENU_CLOSE").onClick.AddListener(dressUp.HideTutorial);
 		Build.Wire(dressUp);
 
 		DressUpRecapPanel recap = Build.Panel<DressUpRecapPanel>("DressUpRecapPanel", canvas);
@@ -48,11 +48,11 @@ public static partial class MainScene
 			Build.Node(name, recap.transform);
 		}
 		Transform hide = Build.Node("hideDuringSnapshot", recap.transform).transform;
-		ChapterMenuButton("optionsButton", hide, "MENU_OPTIONS");
-		ChapterMenuButton("backButton", hide, "MENU_BACK");
-		ChapterMenuButton("cameraButton", hide, "MENU_PHOTO");
-		ChapterMenuButton("doneButton", hide, "MENU_DONE");
-		ChapterLabel("showDuringSnapshot", recap.transform, "DRESS_UP_SNAPSHOT");
+		Build.MenuButton("optionsButton", hide, "MENU_OPTIONS");
+		Build.MenuButton("backButton", hide, "MENU_BACK");
+		Build.MenuButton("cameraButton", hide, "MENU_PHOTO");
+		Build.MenuButton("doneButton", hide, "MENU_DONE");
+		Build.Label("showDuringSnapshot", recap.transform, "DRESS_UP_SNAPSHOT");
 		Build.Wire(recap);
 	}
 
@@ -70,14 +70,7 @@ public static partial class MainScene
 	{
 		Build.Set(selectable, "m_button", button);
 		Build.Set(selectable, "m_image", button.GetComponent<Image>());
-		Build.Set(selectable, "m_selectedSprite", DressUpSprite("selected"));
-		Build.Set(selectable, "m_unselectedSprite", DressUpSprite("unselected"));
-	}
-
-	private static Sprite DressUpSprite(string name)
-	{
-		Texture2D texture = new Texture2D(1, 1);
-		texture.name = name;
-		return Sprite.Create(texture, new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+		Build.Set(selectable, "m_selectedSprite", Build.Sprite("selected", 1, 1));
+		Build.Set(selectable, "m_unselectedSprite", Build.Sprite("unselected", 1, 1));
 	}
 }

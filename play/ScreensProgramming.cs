@@ -104,8 +104,8 @@ public static partial class MainScene
 		}
 		Image overlay = Build.Image("currentCommandOverlay", footer);
 		CurrentCommandHighlight highlight = overlay.gameObject.AddComponent<CurrentCommandHighlight>();
-		Build.Set(highlight, "m_defaultImage", ProgrammingSprite("commandHighlight"));
-		Build.Set(highlight, "m_errorImage", ProgrammingSprite("commandHighlightError"));
+		Build.Set(highlight, "m_defaultImage", Build.Sprite("commandHighlight", 90, 120));
+		Build.Set(highlight, "m_errorImage", Build.Sprite("commandHighlightError", 90, 120));
 		Build.Node("emptyCommand", footer);
 		Build.Button("trashButton", footer);
 		Build.Button("puppyActionButton", footer);
@@ -113,8 +113,8 @@ public static partial class MainScene
 		Build.Node("popupTransform", panel.transform);
 		Build.Add<ProgrammingTutorial>("programmingTutorial", panel.transform);
 
-		Build.Set(panel, "m_loopOffSprite", ProgrammingSprite("loopOff"));
-		Build.Set(panel, "m_loopOnSprite", ProgrammingSprite("loopOn"));
+		Build.Set(panel, "m_loopOffSprite", Build.Sprite("loopOff", 90, 120));
+		Build.Set(panel, "m_loopOnSprite", Build.Sprite("loopOn", 90, 120));
 		Build.Set(panel, "m_starCollectEffect", Resources.Load("prefabs/particles/StarCollectEffect"));
 		Build.Set(panel, "m_commandTutorialData", CommandTutorials());
 		Build.Wire(panel);
@@ -156,12 +156,5 @@ public static partial class MainScene
 			Build.Set(data[i], "m_stringId", "PUPPY_COMMAND_TUTORIAL_" + command.ToString().ToUpper());
 		}
 		return data;
-	}
-
-	private static Sprite ProgrammingSprite(string name)
-	{
-		Texture2D texture = new Texture2D(90, 120);
-		texture.name = name;
-		return Sprite.Create(texture, new Rect(0f, 0f, 90f, 120f), new Vector2(0.5f, 0.5f));
 	}
 }

@@ -11,24 +11,24 @@ public static partial class MainScene
 	static partial void BuildTitleScreens(Transform canvas)
 	{
 		TitlePanel title = Build.Panel<TitlePanel>("TitlePanel", canvas);
-		TitleLabel(Build.Text("title", title.transform), "TITLE_FULL");
-		TitleButton("playButton", title.transform, "MENU_PLAY");
-		TitleButton("charmsButton", title.transform, "MENU_CHARMS");
-		TitleButton("optionsButton", title.transform, "MENU_OPTIONS");
+		Build.Label("title", title.transform, "TITLE_FULL");
+		Build.MenuButton("playButton", title.transform, "MENU_PLAY");
+		Build.MenuButton("charmsButton", title.transform, "MENU_CHARMS");
+		Build.MenuButton("optionsButton", title.transform, "MENU_OPTIONS");
 		Build.Wire(title);
 
 		OptionsPanel<TitleOptionsPanel>("TitleOptionsPanel", canvas, "clearSaveDataButton", "MENU_CLEAR_SAVE_DATA");
 		OptionsPanel<GameOptionsPanel>("GameOptionsPanel", canvas, "exitButton", "MENU_EXIT");
 
 		ClearSaveDataPanel clear = Build.Panel<ClearSaveDataPanel>("ClearSaveDataPanel", canvas);
-		TitleLabel(Build.Text("prompt", clear.transform), "MENU_CLEAR_SAVE_DATA_PROMPT");
-		TitleButton("yesButton", clear.transform, "MENU_YES");
-		TitleButton("noButton", clear.transform, "MENU_NO");
+		Build.Label("prompt", clear.transform, "MENU_CLEAR_SAVE_DATA_PROMPT");
+		Build.MenuButton("yesButton", clear.transform, "MENU_YES");
+		Build.MenuButton("noButton", clear.transform, "MENU_NO");
 		Build.Wire(clear);
 
 		AgeGatePanel ageGate = Build.Panel<AgeGatePanel>("AgeGatePanel", canvas);
-		TitleLabel(Build.Text("header", ageGate.transform), "AGE_GATE_HEADER");
-		TitleLabel(Build.Text("prompt", ageGate.transform), "AGE_GATE_PROMPT");
+		Build.Label("header", ageGate.transform, "AGE_GATE_HEADER");
+		Build.Label("prompt", ageGate.transform, "AGE_GATE_PROMPT");
 		Build.Text("numbersToEnterText", ageGate.transform);
 		Transform entries = Build.Node("enteredNumbersText", ageGate.transform).transform;
 		for (int i = 0; i < 3; i++)
@@ -40,43 +40,43 @@ public static partial class MainScene
 		{
 			Build.Button("number" + i, numbers, i.ToString());
 		}
-		TitleButton("backspaceButton", ageGate.transform, "AGE_GATE_BACKSPACE");
-		TitleButton("cancelButton", ageGate.transform, "MENU_CANCEL");
+		Build.MenuButton("backspaceButton", ageGate.transform, "AGE_GATE_BACKSPACE");
+		Build.MenuButton("cancelButton", ageGate.transform, "MENU_CANCEL");
 		Build.Set(ageGate, "m_textColor", new Color(0.2f, 0.2f, 0.2f, 1f));
 		Build.Set(ageGate, "m_successTextColor", new Color(0.1f, 0.7f, 0.2f, 1f));
 		Build.Wire(ageGate);
 
 		EmailPanel email = Build.Panel<EmailPanel>("EmailPanel", canvas);
 		Transform container = Build.Node("containerTransform", email.transform).transform;
-		TitleLabel(Build.Text("header", container), "MENU_EMAIL_HEADER");
+		Build.Label("header", container, "MENU_EMAIL_HEADER");
 		Transform submit = Build.Node("submitContainer", container).transform;
-		TitleLabel(Build.Text("prompt", submit), "MENU_EMAIL_PROMPT");
+		Build.Label("prompt", submit, "MENU_EMAIL_PROMPT");
 		Build.Input("inputField", submit);
-		TitleButton("submitButton", submit, "MENU_SUBMIT");
-		TitleButton("cancelButton", submit, "MENU_CANCEL");
+		Build.MenuButton("submitButton", submit, "MENU_SUBMIT");
+		Build.MenuButton("cancelButton", submit, "MENU_CANCEL");
 		Transform progress = Build.Node("progressContainer", container).transform;
-		TitleLabel(Build.Text("sending", progress), "MENU_EMAIL_SENDING");
+		Build.Label("sending", progress, "MENU_EMAIL_SENDING");
 		Transform complete = Build.Node("completeContainer", container).transform;
 		Build.Text("completeText", complete);
-		TitleButton("completeCancelButton", complete, "MENU_CLOSE");
+		Build.MenuButton("completeCancelButton", complete, "MENU_CLOSE");
 		Build.Set(email, "m_containerInputPos", new Vector3(0f, 200f, 0f));
 		Build.Wire(email);
 
 		CharmsPanel charms = Build.Panel<CharmsPanel>("CharmsPanel", canvas);
-		TitleLabel(Build.Text("header", charms.transform), "CHARMS_HEADER");
+		Build.Label("header", charms.transform, "CHARMS_HEADER");
 		Transform charmList = Build.Node("charms", charms.transform).transform;
 		foreach (string charmId in CharmManager.Instance.Charms.Keys)
 		{
-			TitleLabel(Build.Text(charmId, charmList), "CHARM_" + charmId);
+			Build.Label(charmId, charmList, "CHARM_" + charmId);
 		}
 		Build.Text("text", Build.Node("popup", charms.transform).transform);
-		TitleButton("backButton", charms.transform, "MENU_BACK");
+		Build.MenuButton("backButton", charms.transform, "MENU_BACK");
 		Build.Wire(charms);
 
 		GameObject loading = Build.Panel("LoadingPanel", canvas);
 		GameObject spinner = Build.Node("spinner", loading.transform, typeof(Image), typeof(RotateTransform));
 		Build.Set(spinner.GetComponent<RotateTransform>(), "m_speed", new Vector3(0f, 0f, -180f));
-		TitleLabel(Build.Text("text", loading.transform), "MENU_LOADING");
+		Build.Label("text", loading.transform, "MENU_LOADING");
 
 		PopupPanel popup = Build.Panel<PopupPanel>("PopupPanel", canvas);
 		Build.Text("headerText", popup.transform);
@@ -91,7 +91,7 @@ public static partial class MainScene
 
 		PhotoPanel photo = Build.Panel<PhotoPanel>("PhotoPanel", canvas);
 		Build.Add<RawImage>("photo", photo.transform);
-		TitleButton("closeButton", photo.transform, "MENU_CLOSE");
+		Build.MenuButton("closeButton", photo.transform, "MENU_CLOSE");
 		Build.Wire(photo);
 
 		// Built last, so it sits above the panels; it blocks the canvas's clicks while it runs.
@@ -108,28 +108,13 @@ public static partial class MainScene
 	private static void OptionsPanel<T>(string name, Transform canvas, string firstButton, string firstLabelId) where T : SoundOptionsPanel
 	{
 		T panel = Build.Panel<T>(name, canvas);
-		TitleLabel(Build.Text("header", panel.transform), "MENU_OPTIONS");
+		Build.Label("header", panel.transform, "MENU_OPTIONS");
 		Build.Button("musicButton", panel.transform, "");
 		Build.Button("soundButton", panel.transform, "");
-		TitleButton(firstButton, panel.transform, firstLabelId);
-		TitleButton("emailButton", panel.transform, "MENU_EMAIL");
-		TitleButton("charmsButton", panel.transform, "MENU_CHARMS");
-		TitleButton("backButton", panel.transform, "MENU_BACK");
+		Build.MenuButton(firstButton, panel.transform, firstLabelId);
+		Build.MenuButton("emailButton", panel.transform, "MENU_EMAIL");
+		Build.MenuButton("charmsButton", panel.transform, "MENU_CHARMS");
+		Build.MenuButton("backButton", panel.transform, "MENU_BACK");
 		Build.Wire(panel);
-	}
-
-	private static Button TitleButton(string name, Transform parent, string stringId)
-	{
-		Button button = Build.Button(name, parent);
-		TitleLabel(Build.Text("label", button.transform), stringId);
-		return button;
-	}
-
-	/// <summary>
-	/// A fixed label showing a string id.
-	/// </summary>
-	private static void TitleLabel(Text text, string stringId)
-	{
-		Build.Set(text.gameObject.AddComponent<LocalizedText>(), "m_stringId", stringId);
 	}
 }
