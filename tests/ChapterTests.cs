@@ -16,11 +16,6 @@ public class ChapterJobTests
 	/// <summary>
 	/// The output of each "show", in order.
 	/// </summary>
-	internal static string[] Shows(string output)
-	{
-		return output.Split("> show\n").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
-	}
-
 	/// <summary>
 	/// A data dir whose save has these chapters' pages completed (the rest of the save is fresh).
 	/// </summary>
@@ -40,7 +35,7 @@ public class ChapterJobTests
 	[Fact]
 	public void ChapterSelectOpensOnlyChapterOneAndItsPanels()
 	{
-		string[] shows = Shows(Harness.Play(ToChapters + "show\n"
+		string[] shows = Harness.Shows(Harness.Play(ToChapters + "show\n"
 			+ "click ChapterSelectPanel/optionsButton\nshow\nclick TitleOptionsPanel/backButton\n"
 			+ "click ChapterSelectPanel/charmsButton\nshow\nclick CharmsPanel/backButton\n"
 			+ "click ChapterSelectPanel/cluebookButton\nwait 1\nshow\nclick CluebookPanel/closeButton\nwait 1\n"
@@ -63,7 +58,7 @@ public class ChapterJobTests
 		string output = Harness.Play(ToPages + "show\nclick page1\nwait 0.3\nshow\nwait 1.2\nshow\n"
 			+ "click closeButton\nclick DressUpPanel/doneButton\nclick hideDuringSnapshot/doneButton\nwait 1.5\nshow\n"
 			+ "click page2\nwait 1.5\nshow\nclick PageSelectPanel/backButton\nshow\n", dir);
-		string[] shows = Shows(output);
+		string[] shows = Harness.Shows(output);
 		Assert.Contains("page1 [Button]", shows[0]);
 		Assert.Contains("page2 [Button off]", shows[0]);
 		Assert.Contains("page3 [Button]", shows[0]);
@@ -80,7 +75,7 @@ public class ChapterJobTests
 	public void FirstProgrammingPageAsksThePuppysName()
 	{
 		string dir = SavedDir("", Pages(6, 5));
-		string[] shows = Shows(Harness.Play(ToPages + "click page6\nwait 0.5\nshow\nclick continueButton\nclick confirmButton\nshow\n"
+		string[] shows = Harness.Shows(Harness.Play(ToPages + "click page6\nwait 0.5\nshow\nclick continueButton\nclick confirmButton\nshow\n"
 			+ "type nameInput Rex\nclick confirmButton\nwait 6\nshow\n", dir));
 		Assert.Contains("StoryPanel", shows[0]);
 		Assert.DoesNotContain("ProgrammingPanel", shows[0]);
@@ -104,7 +99,7 @@ public class ChapterJobTests
 			+ "click NamePlayerPanel/confirmButton\nshow\ntype NamePlayerPanel/nameInput Sam\nclick NamePlayerPanel/confirmButton\nwait 0.5\nshow\n"
 			+ "click snapshotButton\nwait 1\nshow\nclick PhotoPanel/closeButton\nclick nextButton\nwait 1.5\nshow\n"
 			+ "click CharmsPanel/backButton\nclick TitlePanel/charmsButton\nclick CharmsPanel/backButton\n", dir);
-		string[] shows = Shows(output);
+		string[] shows = Harness.Shows(output);
 		Assert.Contains("NamePlayerPanel", shows[0]);
 		Assert.Contains("NamePlayerPanel", shows[1]);
 		Assert.Contains("nameText \"Sam\"", shows[2]);

@@ -39,11 +39,6 @@ public class CluebookJobTests
 	/// <summary>
 	/// The output of each show command, in order.
 	/// </summary>
-	private static List<string> Shows(string output)
-	{
-		return output.Split("> show\n").Skip(1).Select(part => part.Split("\n> ")[0]).ToList();
-	}
-
 	[Fact]
 	public void CluebookFromChapterSelectShowsSuspectsAndFoundClues()
 	{
@@ -51,7 +46,7 @@ public class CluebookJobTests
 			+ "click level-1-gym-clues-haygrainpile-full\nwait 1\nshow\n"
 			+ "click cluesTab/nextButton\nclick cluesTab/nextButton\nclick cluesTab/nextButton\nshow\nclick closeButton\nwait 1\nshow\n",
 			SaveWithChapterOnePages("true,true,true,false,false,false"));
-		List<string> shows = Shows(output);
+		string[] shows = Harness.Shows(output);
 
 		Assert.Contains("suspectsTabButton [Button]", shows[0]);
 		Assert.Contains("suspectNameText \"Suspect 1: Tommy Tucker\"", shows[0]);
@@ -73,7 +68,7 @@ public class CluebookJobTests
 			+ "drag level-1-p2-clue-a-thumb cluebookLayout/page1/level-1-p2-clue-a\nwait 0.5\nshow\nwait 8\n"
 			+ "drag level-1-p2-clue-b-thumb cluebookLayout/page1/level-1-p2-clue-b\nwait 10\nshow\nclick continueButton\nwait 2\nshow\n",
 			SaveWithChapterOnePages("true,true,false,false,false,false"));
-		List<string> shows = Shows(output);
+		string[] shows = Harness.Shows(output);
 
 		// Chapter 1 page 3 opens the recap with its clue-book intro.
 		Assert.Contains("text \"When a page is full of clues, we may find a new suspect.\"", shows[0]);
@@ -92,7 +87,7 @@ public class CluebookJobTests
 		string output = Harness.Play(PlayHiddenObjectPage("page2", "level-1-gym-clues-haygrainpile", "level-1-p1-clue-b")
 			+ "show\nclick advanceButton\nwait 1\nshow\nclick advanceButton\nwait 3\nshow\nclick cluebookProp\nwait 2\nshow\n",
 			SaveWithChapterOnePages("true,false,false,false,false,false"));
-		List<string> shows = Shows(output);
+		string[] shows = Harness.Shows(output);
 
 		Assert.Contains("Front\n          Nancy", shows[0]);
 		Assert.Contains("nancyTop01-01StoryIcon", shows[0]);
@@ -112,7 +107,7 @@ public class CluebookJobTests
 		string output = Harness.Play(ToChapterSelect + "click cluebookButton\nwait 1\nclick programmingTabButton\nwait 0.5\n"
 			+ "click renameButton\nwait 0.5\ntype nameInput Biscuit\nclick confirmButton\nwait 1\nshow\n"
 			+ "click closeButton\nwait 1\nclick cluebookButton\nwait 1\nshow\n", dataDir);
-		List<string> shows = Shows(output);
+		string[] shows = Harness.Shows(output);
 
 		Assert.Contains("puppyNameText \"Biscuit\"", shows[0]);
 		Assert.Contains("puppyNameText \"Biscuit\"", shows[1]);

@@ -22,7 +22,7 @@ public class DressUpJobTests
 	[Fact]
 	public void CharactersAreSelectedByButtonTapAndSwipe()
 	{
-		string[] shows = ChapterJobTests.Shows(Harness.Play(ToDressUp + "show\nclick bessButton\nwait 0.5\nshow\n"
+		string[] shows = Harness.Shows(Harness.Play(ToDressUp + "show\nclick bessButton\nwait 0.5\nshow\n"
 			+ "click mainTransform/George\nshow\nswipe left\nshow\nclick garment3\nclick DressUpPanel/optionsButton\nshow\n"
 			+ "click GameOptionsPanel/backButton\nclick DressUpPanel/doneButton\nshow\n"));
 		Assert.Contains("selectedCharacterNameText \"Nancy\"", shows[0]);
@@ -40,7 +40,7 @@ public class DressUpJobTests
 	{
 		string output = Harness.Play(ToDressUp + "show\nclick closeButton\nshow\nclick DressUpPanel/backButton\nwait 1.5\n"
 			+ "click page1\nwait 1.5\nshow\nclick garment2\nshow\n");
-		string[] shows = ChapterJobTests.Shows(output);
+		string[] shows = Harness.Shows(output);
 		Assert.Contains("tutorial", shows[0]);
 		Assert.DoesNotContain("doneButton", shows[0]);
 		Assert.DoesNotContain("tutorial", shows[1]);
@@ -57,7 +57,7 @@ public class DressUpJobTests
 		Harness.Play(ToDressUp + "click garment3\nclick DressUpPanel/optionsButton\n", dir);
 		Assert.Contains("\"0\":\"nancyTop01-03\"", Save(dir));
 
-		string[] shows = ChapterJobTests.Shows(Harness.Play(ToDressUp + "click DressUpPanel/backButton\nwait 1.5\nshow\n", dir));
+		string[] shows = Harness.Shows(Harness.Play(ToDressUp + "click DressUpPanel/backButton\nwait 1.5\nshow\n", dir));
 		Assert.Contains("PageSelectPanel", shows[0]);
 		Assert.Contains("\"0\":\"nancyTop01-01_Default\"", Save(dir));
 	}
@@ -72,7 +72,7 @@ public class DressUpJobTests
 			+ string.Join(",", garments) + "\"},");
 		string output = Harness.Play(ToDressUp + "click bessButton\nclick garment3\nclick DressUpPanel/doneButton\nshow\n"
 			+ "click cameraButton\nwait 1\nshow\nclick PhotoPanel/closeButton\nclick hideDuringSnapshot/doneButton\nwait 1.5\nshow\n", dir);
-		string[] shows = ChapterJobTests.Shows(output);
+		string[] shows = Harness.Shows(output);
 		Assert.Contains("nancyRoot\n      nancyTop01-01_Default\n    bessRoot\n      bessTop01-03\n    georgeRoot\n      georgeTop01-01_Default", shows[0]);
 		Assert.Contains("PhotoPanel", shows[1]);
 		Assert.True(File.Exists(Path.Combine(dir, "CameraRoll", "screenshot_1.png")));

@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -50,6 +53,41 @@ public static class Harness
 			File.Delete(scriptPath);
 			return output + error.Result;
 		}
+	}
+
+	/// <summary>
+	/// What a run printed from each "show" to the next.
+	/// </summary>
+	public static string[] Shows(string output)
+	{
+		return output.Split("> show\n").Skip(1).ToArray();
+	}
+
+	public static Hashtable SaveFile(string dir)
+	{
+		return File.ReadAllText(Path.Combine(dir, "save.json")).hashtableFromJson();
+	}
+
+	/// <summary>
+	/// A string's text as the game shows it to a puppy named Rex.
+	/// </summary>
+	public static string Line(string id)
+	{
+		string xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets/Resources/xml/strings_en.xml"));
+		return Regex.Match(xml, "<" + id + ">([^<]*)</").Groups[1].Value.Replace("&apos;", "'").Replace("%PuppyName%", "Rex");
+	}
+
+	/// <summary>
+	/// Plays a page from a save where every page before it is completed and the puppy is Rex.
+	/// </summary>
+	public static string PlayPage(int chapter, int page, string script, string dir = null, float wait = 3f)
+	{
+		dir = dir ?? NewDataDir();
+		IEnumerable<string> chapters = Enumerable.Range(0, chapter + 1).Select(c => "{\"pagesCompleted\":["
+			+ string.Join(",", Enumerable.Range(0, 6).Select(i => c < chapter || i < page ? "true" : "false")) + "]}");
+		File.WriteAllText(Path.Combine(dir, "save.json"), "{\"puppyName\":\"Rex\",\"chapters\":[" + string.Join(",", chapters) + "]}");
+		return Play("wait 3\nclick TitlePanel/playButton\nwait 2\nclick chapter" + (chapter + 1) + "\nwait 1\nclick page" + (page + 1)
+			+ "\nwait " + wait.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n" + script, dir);
 	}
 }
 

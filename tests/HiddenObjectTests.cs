@@ -21,8 +21,8 @@ public class HiddenObjectJobTests
 	public void FindingEveryObjectShowsCluesRecapAndCompletesThePage()
 	{
 		string dir = Harness.NewDataDir();
-		string output = PlayPage(0, 2, "show\nclick level-1-p2-clue-a\nwait 0.6\nshow\n" + FindAll() + "wait 4\nshow\nclick doneButton\nwait 1\nshow\n", dir);
-		string[] shows = Shows(output);
+		string output = Harness.PlayPage(0, 2, "show\nclick level-1-p2-clue-a\nwait 0.6\nshow\n" + FindAll() + "wait 4\nshow\nclick doneButton\nwait 1\nshow\n", dir);
+		string[] shows = Harness.Shows(output);
 		Assert.Equal(8, Placed(shows[0]).Count);
 		Assert.Equal(8, Placed(shows[0]).Distinct().Count());
 		Assert.Contains("Sfx: ui_hidden_object_found_", output);
@@ -30,27 +30,27 @@ public class HiddenObjectJobTests
 		Assert.Contains("level-1-p2-clue-a(Clone)", shows[1]);
 		Assert.Contains("FoundObjectBurst(Clone)", shows[1]);
 		Assert.Contains("\"George\"", shows[1]);
-		Assert.Contains("\"" + Line("CLUE_LINE_C0_P2_A") + "\"", shows[1]);
+		Assert.Contains("\"" + Harness.Line("CLUE_LINE_C0_P2_A") + "\"", shows[1]);
 		Assert.Contains("HiddenObjectRecapPanel", shows[2]);
 		Assert.Contains("star3", shows[2]);
 		Assert.Contains("Sfx: sfx_fanfare_stinger_2", output);
 		Assert.Contains("CluebookRecapPanel", shows[3]);
-		Hashtable save = SaveFile(dir);
+		Hashtable save = Harness.SaveFile(dir);
 		Assert.Equal(true, ((ArrayList)((Hashtable)((ArrayList)save["chapters"])[0])["pagesCompleted"])[2]);
 		Assert.Equal(1.0, ((Hashtable)save["charms"])["CASE_STARTER"]);
 
 		// The clue-book page has no clues of its own, so done goes straight back to page select.
 		string pages = string.Concat(HiddenObjectIds().Where(id => id.StartsWith("level-1-"))
 			.Select((id, i) => "click " + id + "-full\n" + (i % 2 == 1 ? "click nextButton\n" : "")));
-		Assert.Contains("PageSelectPanel", Shows(PlayPage(4, 4, pages + "wait 4\nclick doneButton\nwait 1\nshow\n"))[0]);
+		Assert.Contains("PageSelectPanel", Harness.Shows(Harness.PlayPage(4, 4, pages + "wait 4\nclick doneButton\nwait 1\nshow\n"))[0]);
 	}
 
 	[Fact]
 	public void HintPulsesOneObjectComesBackAfterTenSecondsAndCostsEagleEyes()
 	{
 		string dir = Harness.NewDataDir();
-		string output = PlayPage(0, 3, "click hintButton\nshow\nwait 10.5\nshow\n" + FindAll() + "wait 4\n", dir);
-		string[] shows = Shows(output);
+		string output = Harness.PlayPage(0, 3, "click hintButton\nshow\nwait 10.5\nshow\n" + FindAll() + "wait 4\n", dir);
+		string[] shows = Harness.Shows(output);
 		Assert.Contains("Hint: ", output);
 		Assert.Contains("Sfx: ui_hint_button", output);
 		Assert.Contains("hintButton [Button off]", shows[0]);
@@ -58,7 +58,7 @@ public class HiddenObjectJobTests
 		Assert.Equal(0.0, Charm(dir, "EAGLE_EYES"));
 
 		string clean = Harness.NewDataDir();
-		PlayPage(0, 3, FindAll() + "wait 4\n", clean);
+		Harness.PlayPage(0, 3, FindAll() + "wait 4\n", clean);
 		Assert.Equal(1.0, Charm(clean, "EAGLE_EYES"));
 	}
 
@@ -67,10 +67,10 @@ public class HiddenObjectJobTests
 	{
 		// Ready comes about 0.5 s after the page click; the first object unlocks 3.5 s later.
 		string fillers = string.Concat(s_fillers.Select(id => "click " + id + "\n"));
-		string output = PlayPage(0, 1, "show\n" + fillers + "wait 3\nshow\nclick level-1-gym-clues-haygrainpile\n" + FindAll() + "wait 1\nshow\n", null, 1f);
-		string[] shows = Shows(output);
+		string output = Harness.PlayPage(0, 1, "show\n" + fillers + "wait 3\nshow\nclick level-1-gym-clues-haygrainpile\n" + FindAll() + "wait 1\nshow\n", null, 1f);
+		string[] shows = Harness.Shows(output);
 		Assert.Contains("CharacterPopup", shows[0]);
-		Assert.Contains("\"" + Line("HOGTUT01") + "\"", shows[0]);
+		Assert.Contains("\"" + Harness.Line("HOGTUT01") + "\"", shows[0]);
 		Assert.Contains("TutorialFinger", shows[0]);
 		Assert.Contains("hintButton [Button off]", shows[0]);
 		Assert.DoesNotContain("Sfx: ui_hidden_object_found_", output.Substring(0, output.IndexOf("> click level-1-gym")));
@@ -82,7 +82,7 @@ public class HiddenObjectJobTests
 	[Fact]
 	public void ClueBookModeLaysObjectsOnPagesAndPagingShowsEach()
 	{
-		string[] shows = Shows(PlayPage(4, 4, "show\nclick nextButton\nshow\n"));
+		string[] shows = Harness.Shows(Harness.PlayPage(4, 4, "show\nclick nextButton\nshow\n"));
 		Assert.Contains("level-1-gym-clues-haygrainpile-full", shows[0]);
 		Assert.DoesNotContain("level-1-p2-clue-a-full", shows[0]);
 		Assert.Contains("\"Hay grain pile\"", shows[0]);
@@ -95,7 +95,7 @@ public class HiddenObjectJobTests
 	[Fact]
 	public void OptionsPauseThePageAndExitReturnsToPageSelect()
 	{
-		string[] shows = Shows(PlayPage(0, 2, "click HiddenObjectPanel/optionsButton\nshow\nclick exitButton\nwait 2\nshow\n"));
+		string[] shows = Harness.Shows(Harness.PlayPage(0, 2, "click HiddenObjectPanel/optionsButton\nshow\nclick exitButton\nwait 2\nshow\n"));
 		Assert.Contains("GameOptionsPanel", shows[0]);
 		Assert.Contains("PageSelectPanel", shows[1]);
 		Assert.DoesNotContain("HiddenObjectPanel", shows[1]);
@@ -104,15 +104,6 @@ public class HiddenObjectJobTests
 	/// <summary>
 	/// Opens the page (0-based) with every page before it completed, then runs the script.
 	/// </summary>
-	private static string PlayPage(int chapter, int page, string script, string dir = null, float wait = 3f)
-	{
-		dir = dir ?? Harness.NewDataDir();
-		IEnumerable<string> chapters = Enumerable.Range(0, chapter + 1).Select(c => "{\"pagesCompleted\":["
-			+ string.Join(",", Enumerable.Range(0, 6).Select(i => c < chapter || i < page ? "true" : "false")) + "]}");
-		File.WriteAllText(Path.Combine(dir, "save.json"), "{\"chapters\":[" + string.Join(",", chapters) + "]}");
-		return Harness.Play("wait 3\nclick TitlePanel/playButton\nwait 2\nclick chapter" + (chapter + 1) + "\nwait 1\nclick page" + (page + 1) + "\nwait " + wait + "\n" + script, dir);
-	}
-
 	/// <summary>
 	/// Clicks every object a level may place (the clue ids of the page and the shared ones).
 	/// </summary>
@@ -132,25 +123,9 @@ public class HiddenObjectJobTests
 		return HiddenObjectIds().Where(id => Regex.IsMatch(show, "^ *" + id + "$", RegexOptions.Multiline)).ToList();
 	}
 
-	private static string Line(string id)
-	{
-		string xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets/Resources/xml/strings_en.xml"));
-		return Regex.Match(xml, "<" + id + ">([^<]*)</").Groups[1].Value.Replace("&apos;", "'");
-	}
-
-	private static string[] Shows(string output)
-	{
-		return output.Split("> show\n").Skip(1).ToArray();
-	}
-
-	private static Hashtable SaveFile(string dir)
-	{
-		return File.ReadAllText(Path.Combine(dir, "save.json")).hashtableFromJson();
-	}
-
 	private static double Charm(string dir, string id)
 	{
-		Hashtable charms = (Hashtable)SaveFile(dir)["charms"];
+		Hashtable charms = (Hashtable)Harness.SaveFile(dir)["charms"];
 		return charms.ContainsKey(id) ? (double)charms[id] : 0.0;
 	}
 }

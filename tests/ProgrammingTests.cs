@@ -12,39 +12,47 @@ using Xunit;
 /// </summary>
 public class ProgrammingJobTests
 {
+	/// <summary>
+	/// A programming page, once its camera intro is over.
+	/// </summary>
+	private static string PlayPage(int chapter, int page, string script, string dir = null, float wait = 6.5f)
+	{
+		return Harness.PlayPage(chapter, page, script, dir, wait);
+	}
+
 	private const string Tile = "click commandBarTransform/Command(Clone)/command";
 
 	[Fact]
 	public void ProgrammingPageTeachesRunsAndReachesTheGoalWithItsStars()
 	{
 		string dir = Harness.NewDataDir();
-		string[] shows = Shows(PlayPage(0, 5, "show\n" + Tile + "Move\nwait 0.5\n" + Tile + "Move\nshow\nclick Puppy(Clone)\nwait 3\n"
+		string[] shows = Harness.Shows(PlayPage(0, 5, "show\n" + Tile + "Move\nwait 0.5\n" + Tile + "Move\nshow\nclick Puppy(Clone)\nwait 3\n"
 			+ "click trashButton\nwait 0.5\nshow\nwait 1.5\n"
 			+ "drag commandBarTransform/Command(Clone)/commandMove slot0\ndrag commandBarTransform/Command(Clone)/commandJumpUp slot0\n" + Tile + "Move\n"
 			+ "drag programBarGrid/Command(Clone)/commandJumpUp ppBackground\ndrag commandBarTransform/Command(Clone)/commandJumpUp slot0\n"
 			+ "drag programBarGrid/Command(Clone)/commandJumpUp slot2\nshow\ndrag programBarGrid/Command(Clone)/commandJumpUp slot0\n"
 			+ "click Puppy(Clone)\nwait 4\nshow\nclick doneButton\nwait 1\n", dir));
-		Assert.Contains("\"" + Line("PROGRAMMING_TUTORIAL_1") + "\"", shows[0]);
+		Assert.Contains("\"" + Harness.Line("PROGRAMMING_TUTORIAL_1") + "\"", shows[0]);
 		Assert.Contains("AnimatedFinger(Clone)", shows[0]);
-		Assert.Contains("\"" + Line("PROGRAMMING_TUTORIAL_3") + "\"", shows[1]);
-		Assert.Contains("\"" + Line("PUPPY_COMMAND_TUTORIAL_JUMPUP") + "\"", shows[2]);
+		Assert.Contains("\"" + Harness.Line("PROGRAMMING_TUTORIAL_3") + "\"", shows[1]);
+		Assert.Contains("\"" + Harness.Line("PUPPY_COMMAND_TUTORIAL_JUMPUP") + "\"", shows[2]);
 		Assert.Equal(new[] { "Move", "JumpUp", "Move" }, Program(shows[3]));
 		Assert.Contains("GOAL!!", shows[4] + shows[3]);
 		Assert.Contains("ProgrammingRecapPanel", shows[4]);
 		Assert.Contains("star3", shows[4]);
 		Assert.Equal(3.0, (double)Chapter(dir, 0)["starRating"]);
 		// The first completion of this page asks for a rating, whose answer saves the coding charms.
-		Assert.Equal(1.0, ((Hashtable)SaveFile(dir)["charms"])["MEGA_STAR_CODER"]);
-		Assert.Equal(1.0, ((Hashtable)SaveFile(dir)["charms"])["SUPER_STAR_CODER"]);
+		Assert.Equal(1.0, ((Hashtable)Harness.SaveFile(dir)["charms"])["MEGA_STAR_CODER"]);
+		Assert.Equal(1.0, ((Hashtable)Harness.SaveFile(dir)["charms"])["SUPER_STAR_CODER"]);
 	}
 
 	[Fact]
 	public void LoopRepeatsItsCommandsAfterTheLoopLesson()
 	{
-		string[] shows = Shows(PlayPage(1, 5, "show\nwait 30\nclick loopButton\nclick deleteButton\nshow\nclick loopButton\nwait 0.1\n"
+		string[] shows = Harness.Shows(PlayPage(1, 5, "show\nwait 30\nclick loopButton\nclick deleteButton\nshow\nclick loopButton\nwait 0.1\n"
 			+ "drag commandBarTransform/Command(Clone)/commandMove slot0\n" + Tile + "Move\n" + Tile + "Move\n"
 			+ "drag rightUIDragHandler slot2\n" + string.Concat(Enumerable.Repeat("click loopCountButton\n", 5)) + "show\nclick Puppy(Clone)\nwait 12\nshow\n"));
-		Assert.Contains("\"" + Line("LOOP_TUTORIAL_1") + "\"", shows[0]);
+		Assert.Contains("\"" + Harness.Line("LOOP_TUTORIAL_1") + "\"", shows[0]);
 		Assert.DoesNotContain("LoopCommand(Clone)", shows[1]);
 		Assert.Contains("loopText \"3\"", shows[2]);
 		Assert.Equal(9, Regex.Matches(shows[2], "ProcessCommand - Move").Count);
@@ -55,11 +63,11 @@ public class ProgrammingJobTests
 	public void RecapAwardsCodingCharmsUnlocksTrainingAndGoesOn()
 	{
 		string dir = Harness.NewDataDir();
-		string[] shows = Shows(PlayPage(4, 5, "wait 8\n" + Tile + "Move\n" + Tile + "Move\n" + string.Concat(Enumerable.Repeat(Tile + "Push\n", 4))
+		string[] shows = Harness.Shows(PlayPage(4, 5, "wait 8\n" + Tile + "Move\n" + Tile + "Move\n" + string.Concat(Enumerable.Repeat(Tile + "Push\n", 4))
 			+ "click Puppy(Clone)\nwait 12\nshow\nclick doneButton\nwait 1\nshow\n", dir));
-		Assert.Contains("\"" + Line("CHAPTER_5_GOOD_JOB") + "\"", shows[0]);
+		Assert.Contains("\"" + Harness.Line("CHAPTER_5_GOOD_JOB") + "\"", shows[0]);
 		Assert.Contains("ChapterSelectPanel", shows[1]);
-		Hashtable save = SaveFile(dir);
+		Hashtable save = Harness.SaveFile(dir);
 		Assert.Contains("puppyTrainingLevelUnlocked.level5", ((ArrayList)save["alerts"]).Cast<string>());
 		Assert.Equal(3.0, (double)Chapter(dir, 4)["starRating"]);
 	}
@@ -75,7 +83,7 @@ public class ProgrammingJobTests
 	public void EachChapterHasItsOwnLesson(int chapter, int page, string script, string lineId, string expected)
 	{
 		string output = PlayPage(chapter, page, script, null, chapter == 4 ? 4.5f : 6.5f);
-		Assert.Contains("\"" + Line(lineId) + "\"", output);
+		Assert.Contains("\"" + Harness.Line(lineId) + "\"", output);
 		Assert.Contains(expected, output);
 	}
 
@@ -84,9 +92,9 @@ public class ProgrammingJobTests
 	{
 		string output = PlayPage(5, 2, "wait 2\n" + Tile + "JumpUp\n" + Tile + "Crawl\nclick Puppy(Clone)\nclick commandListButton\nwait 3\nshow\n"
 			+ "click PuppyCommandGridItem(Clone)/iconContainer/commandKick\nwait 1\nshow\nclick closeButton\nwait 3\n");
-		string[] shows = Shows(output);
+		string[] shows = Harness.Shows(output);
 		Assert.Equal(15, Regex.Matches(shows[0], "PuppyCommandGridItem\\(Clone\\) \\[Button\\]").Count);
-		Assert.Contains("\"" + Line("PUPPY_COMMAND_TUTORIAL_KICK") + "\"", shows[1]);
+		Assert.Contains("\"" + Harness.Line("PUPPY_COMMAND_TUTORIAL_KICK") + "\"", shows[1]);
 		int close = output.IndexOf("> click closeButton");
 		Assert.True(output.IndexOf("ProcessCommand - JumpUp") < output.IndexOf("> click commandListButton"));
 		Assert.True(output.IndexOf("ProcessCommand - Crawl") > close);
@@ -98,7 +106,7 @@ public class ProgrammingJobTests
 		string dir = Harness.NewDataDir();
 		File.WriteAllText(Path.Combine(dir, "save.json"), "{\"puppyName\":\"Rex\",\"alerts\":[\"puppyTrainingLevelUnlocked.level3\"],\"chapters\":["
 			+ string.Join(",", Enumerable.Repeat("{\"pagesCompleted\":[true,true,true,true,true,true]}", 3)) + "]}");
-		string[] shows = Shows(Harness.Play("wait 3\nclick TitlePanel/playButton\nwait 2\nclick cluebookButton\nwait 2\nclick programmingTabButton\nwait 1\nshow\n"
+		string[] shows = Harness.Shows(Harness.Play("wait 3\nclick TitlePanel/playButton\nwait 2\nclick cluebookButton\nwait 2\nclick programmingTabButton\nwait 1\nshow\n"
 			+ "click level3\nwait 8\nshow\n" + Tile + "Move\n" + Tile + "Activate\n" + Tile + "Move\nclick Puppy(Clone)\nwait 12\nshow\n"
 			+ "click chapter1\nwait 1\nclick page6\nwait 3\nshow\n", dir));
 		Assert.Contains("level4 [Button off]", shows[0]);
@@ -107,7 +115,7 @@ public class ProgrammingJobTests
 		Assert.Contains("ppTech0", shows[1]);
 		Assert.Contains("Elevator Moved", shows[1]);
 		Assert.Contains("CluebookPanel", shows[2]);
-		Assert.DoesNotContain("puppyTrainingLevelUnlocked.level3", ((ArrayList)SaveFile(dir)["alerts"]).Cast<string>());
+		Assert.DoesNotContain("puppyTrainingLevelUnlocked.level3", ((ArrayList)Harness.SaveFile(dir)["alerts"]).Cast<string>());
 		Assert.Contains("commandJumpUp", shows[3]);
 		Assert.DoesNotContain("levelNumberContainer", shows[3]);
 	}
@@ -118,22 +126,13 @@ public class ProgrammingJobTests
 		string dir = Harness.NewDataDir();
 		string output = PlayPage(0, 5, "click cameraButton\nwait 0.5\nshow\n", dir);
 		Assert.Contains("Sfx: ui_camera_shutter_1", output);
-		Assert.Contains("PhotoPanel", Shows(output)[0]);
+		Assert.Contains("PhotoPanel", Harness.Shows(output)[0]);
 		Assert.NotEmpty(Directory.GetFiles(Path.Combine(dir, "CameraRoll")));
 	}
 
 	/// <summary>
 	/// Opens the page (0-based) with the puppy named and every page before it completed.
 	/// </summary>
-	private static string PlayPage(int chapter, int page, string script, string dir = null, float wait = 6.5f)
-	{
-		dir = dir ?? Harness.NewDataDir();
-		var chapters = Enumerable.Range(0, chapter + 1).Select(c => "{\"pagesCompleted\":["
-			+ string.Join(",", Enumerable.Range(0, 6).Select(i => c < chapter || i < page ? "true" : "false")) + "]}");
-		File.WriteAllText(Path.Combine(dir, "save.json"), "{\"puppyName\":\"Rex\",\"chapters\":[" + string.Join(",", chapters) + "]}");
-		return Harness.Play("wait 3\nclick TitlePanel/playButton\nwait 2\nclick chapter" + (chapter + 1) + "\nwait 1\nclick page" + (page + 1) + "\nwait " + wait.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n" + script, dir);
-	}
-
 	private static string[] Program(string show)
 	{
 		string bar = show.Substring(show.IndexOf("programBarGrid"));
@@ -141,25 +140,9 @@ public class ProgrammingJobTests
 		return Regex.Matches(bar, "^ +command(\\w+)$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
 	}
 
-	internal static string Line(string id)
-	{
-		string xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets/Resources/xml/strings_en.xml"));
-		return Regex.Match(xml, "<" + id + ">([^<]*)</").Groups[1].Value.Replace("&apos;", "'").Replace("%PuppyName%", "Rex");
-	}
-
-	private static string[] Shows(string output)
-	{
-		return output.Split("> show\n").Skip(1).ToArray();
-	}
-
-	private static Hashtable SaveFile(string dir)
-	{
-		return File.ReadAllText(Path.Combine(dir, "save.json")).hashtableFromJson();
-	}
-
 	private static Hashtable Chapter(string dir, int index)
 	{
-		return (Hashtable)((ArrayList)SaveFile(dir)["chapters"])[index];
+		return (Hashtable)((ArrayList)Harness.SaveFile(dir)["chapters"])[index];
 	}
 }
 

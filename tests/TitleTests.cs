@@ -41,7 +41,7 @@ public class TitleJobTests
 		Assert.Contains("\"SOUND: OFF\"", first);
 
 		string second = Harness.Play(Options + "show\nclick TitleOptionsPanel/backButton\nshow\n", dir);
-		string[] shows = Shows(second);
+		string[] shows = Harness.Shows(second);
 		Assert.Contains("\"MUSIC: OFF\"", shows[0]);
 		Assert.Contains("\"SOUND: OFF\"", shows[0]);
 		Assert.DoesNotContain("TitleOptionsPanel", shows[1]);
@@ -55,16 +55,16 @@ public class TitleJobTests
 		File.WriteAllText(Path.Combine(dir, "save.json"), "{\"puppyName\":\"Rex\",\"mutedChannels\":[\"Music\"],\"chapters\":[{\"pagesCompleted\":[true]}]}");
 		string clear = Options + "click clearSaveDataButton\nshow\n";
 
-		string[] no = Shows(Harness.Play(clear + "click noButton\nshow\n", dir));
+		string[] no = Harness.Shows(Harness.Play(clear + "click noButton\nshow\n", dir));
 		Assert.Contains("ClearSaveDataPanel", no[0]);
 		Assert.DoesNotContain("ClearSaveDataPanel", no[1]);
 		Assert.Contains("\"MUSIC: OFF\"", no[1]);
-		Assert.Equal("Rex", SaveFile(dir)["puppyName"]);
+		Assert.Equal("Rex", Harness.SaveFile(dir)["puppyName"]);
 
-		string[] yes = Shows(Harness.Play(clear + "click yesButton\nshow\n", dir));
+		string[] yes = Harness.Shows(Harness.Play(clear + "click yesButton\nshow\n", dir));
 		Assert.DoesNotContain("ClearSaveDataPanel", yes[1]);
 		Assert.Contains("\"MUSIC: ON\"", yes[1]);
-		Hashtable saved = SaveFile(dir);
+		Hashtable saved = Harness.SaveFile(dir);
 		Assert.Empty((ArrayList)saved["mutedChannels"]);
 		Assert.Equal("", saved["puppyName"]);
 		Assert.Equal(false, ((ArrayList)((Hashtable)((ArrayList)saved["chapters"])[0])["pagesCompleted"])[0]);
@@ -75,17 +75,17 @@ public class TitleJobTests
 	{
 		string code = Code();
 		string wrong = string.Concat(code.Select(c => (char)('0' + (c - '0' + 1) % 10)));
-		string[] failed = Shows(Harness.Play(ToAgeGate + Taps(wrong) + "wait 1\nshow\n", null, s_seed));
+		string[] failed = Harness.Shows(Harness.Play(ToAgeGate + Taps(wrong) + "wait 1\nshow\n", null, s_seed));
 		Assert.Contains("AgeGatePanel", failed[0]);
 		Assert.DoesNotContain("EmailPanel", failed[0]);
 
-		string[] passed = Shows(Harness.Play(ToAgeGate + Taps(code) + "show\nwait 1\nshow\n", null, s_seed));
+		string[] passed = Harness.Shows(Harness.Play(ToAgeGate + Taps(code) + "show\nwait 1\nshow\n", null, s_seed));
 		Assert.Contains("AgeGatePanel", passed[0]);
 		Assert.Contains("EmailPanel", passed[1]);
 		Assert.DoesNotContain("AgeGatePanel", passed[1]);
 
 		string back = ToAgeGate + Taps(code.Substring(0, 2)) + "click backspaceButton\nshow\n";
-		string[] edited = Shows(Harness.Play(back + "click cancelButton\nshow\nclick emailButton\nkey Escape\nshow\n"));
+		string[] edited = Harness.Shows(Harness.Play(back + "click cancelButton\nshow\nclick emailButton\nkey Escape\nshow\n"));
 		Assert.Contains("entry1 \"" + code[0] + "\"", edited[0]);
 		Assert.Contains("entry2 \"\"", edited[0]);
 		Assert.Contains("TitleOptionsPanel", edited[1]);
@@ -104,7 +104,7 @@ public class TitleJobTests
 		Task<string> request = Task.Run(() => Answer(listener));
 		string output = Harness.Play(sign, null, Proxy(listener));
 		listener.Stop();
-		string[] shows = Shows(output);
+		string[] shows = Harness.Shows(output);
 		Assert.Contains("Sfx: puppy_negative", output);
 		Assert.Contains("submitContainer", shows[0]);
 		Assert.Contains("\"Thank you for signing up!\"", shows[1]);
@@ -114,7 +114,7 @@ public class TitleJobTests
 		listener.Start();
 		Dictionary<string, string> closed = Proxy(listener);
 		listener.Stop();
-		Assert.Contains("\"Sorry, the sign-up could not be sent.", Shows(Harness.Play(sign, null, closed))[1]);
+		Assert.Contains("\"Sorry, the sign-up could not be sent.", Harness.Shows(Harness.Play(sign, null, closed))[1]);
 	}
 
 	[Fact]
@@ -122,11 +122,11 @@ public class TitleJobTests
 	{
 		string dir = Harness.NewDataDir();
 		File.WriteAllText(Path.Combine(dir, "save.json"), "{\"charms\":{\"EAGLE_EYES\":1}}");
-		string[] shows = Shows(Harness.Play("wait 3\nclick TitlePanel/charmsButton\nshow\nclick CharmsPanel/backButton\nshow\n"
+		string[] shows = Harness.Shows(Harness.Play("wait 3\nclick TitlePanel/charmsButton\nshow\nclick CharmsPanel/backButton\nshow\n"
 			+ "click TitlePanel/optionsButton\nclick musicButton\n", dir));
 		Assert.Contains("CharmsPanel", shows[0]);
 		Assert.DoesNotContain("CharmsPanel", shows[1]);
-		Assert.Equal(1.0, (double)((Hashtable)SaveFile(dir)["charms"])["EAGLE_EYES"]);
+		Assert.Equal(1.0, (double)((Hashtable)Harness.SaveFile(dir)["charms"])["EAGLE_EYES"]);
 	}
 
 	/// <summary>
@@ -142,16 +142,6 @@ public class TitleJobTests
 	private static string Taps(string digits)
 	{
 		return string.Concat(digits.Select(d => "click number" + d + "\n"));
-	}
-
-	private static string[] Shows(string output)
-	{
-		return output.Split("> show\n").Skip(1).ToArray();
-	}
-
-	private static Hashtable SaveFile(string dir)
-	{
-		return File.ReadAllText(Path.Combine(dir, "save.json")).hashtableFromJson();
 	}
 
 	private static Dictionary<string, string> Proxy(TcpListener listener)
