@@ -198,8 +198,4 @@ public static partial class MainScene
 		Build.Wire(prefab.GetComponent<StoryDialogue>());
 	}
 	#endregion
-
-	/// <summary>
-	/// A button whose fixed label shows a string id.
-	/// </summary>
 }

@@ -69,7 +69,7 @@ public static partial class MainScene
 		{
 			Build.Label(charmId, charmList, "CHARM_" + charmId);
 		}
-		Build.Text("text", Build.Node("popup", charms.transform).transform);
+		Build.Node("popup", charms.transform);
 		Build.MenuButton("backButton", charms.transform, "MENU_BACK");
 		Build.Wire(charms);
 

@@ -25,10 +25,6 @@ public class AlertManager
 
 	public bool AlertExists(string alertId)
 	{
-		if (string.IsNullOrEmpty(alertId))
-		{
-			return false;
-		}
 		foreach (string alert in m_alerts)
 		{
 			if (alert == alertId || alert.StartsWith(alertId + "."))

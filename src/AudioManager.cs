@@ -52,7 +52,7 @@ public class AudioManager : MonoBehaviour
 	private void Awake()
 	{
 		s_instance = this;
-		m_musicTrack = new AudioTrack(gameObject.AddComponent<AudioSource>(), AudioTrack.ChannelType.Music);
+		m_musicTrack = new AudioTrack(gameObject.AddComponent<AudioSource>());
 		ApplyMutes();
 	}
 
@@ -213,7 +213,7 @@ public class AudioManager : MonoBehaviour
 		AudioTrack track = m_sfxTracks.Find(t => t.IsFree);
 		if (track == null)
 		{
-			track = new AudioTrack(gameObject.AddComponent<AudioSource>(), AudioTrack.ChannelType.Sfx);
+			track = new AudioTrack(gameObject.AddComponent<AudioSource>());
 			m_sfxTracks.Add(track);
 		}
 		track.Source.mute = IsChannelMuted(AudioTrack.ChannelType.Sfx);

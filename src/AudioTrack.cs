@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// One playing sound: an AudioSource on the AudioManager and the channel it belongs to.
+/// One playing sound: an AudioSource on the AudioManager. ChannelType names the channels that can be muted.
 /// </summary>
 public class AudioTrack
 {
@@ -12,24 +12,17 @@ public class AudioTrack
 	}
 
 	private AudioSource m_source;
-	private ChannelType m_channel;
 	private string m_resourcePath = string.Empty;
 	private bool m_paused;
 
-	public AudioTrack(AudioSource source, ChannelType channel)
+	public AudioTrack(AudioSource source)
 	{
 		m_source = source;
-		m_channel = channel;
 	}
 
 	public AudioSource Source
 	{
 		get { return m_source; }
-	}
-
-	public ChannelType Channel
-	{
-		get { return m_channel; }
 	}
 
 	/// <summary>

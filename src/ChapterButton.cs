@@ -31,8 +31,8 @@ public class ChapterButton : MonoBehaviour
 	}
 	#endregion
 
-	#region Public Methods
-	public void OnClick()
+	#region Private Methods
+	private void OnClick()
 	{
 		ChapterManager.Instance.SelectedChapterIndex = m_chapterIndex;
 

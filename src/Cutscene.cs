@@ -35,7 +35,6 @@ public class Cutscene
 
 		TextAsset data = Resources.Load(resourcePath) as TextAsset;
 		XmlDocument document = new XmlDocument();
-		document.XmlResolver = null;
 		document.LoadXml(data.text);
 
 		foreach (XmlNode node in document.DocumentElement.ChildNodes)

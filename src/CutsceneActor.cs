@@ -19,6 +19,7 @@ public class CutsceneActor : MonoBehaviour
 
 	/// <summary>
 	/// A null pose keeps the current one; a pose without its own image keeps the picture.
+	/// Every action passes a time of 0, so the pose changes at once.
 	/// </summary>
 	public void SetPose(string pose, float time)
 	{
@@ -26,12 +27,6 @@ public class CutsceneActor : MonoBehaviour
 		{
 			return;
 		}
-		if (time > 0.0f)
-		{
-			DelayAction(time, () => SetPose(pose, 0.0f));
-			return;
-		}
-
 		m_pose = pose;
 
 		string imageName;

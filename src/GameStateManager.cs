@@ -164,11 +164,6 @@ public class GameStateManager : MonoBehaviour
 			return;
 		}
 		Hashtable data = File.ReadAllText(SavePath).hashtableFromJson();
-		if (data == null)
-		{
-			Debug.LogError("Save file could not be read: " + SavePath);
-			return;
-		}
 
 		m_puppyName = data.GetStringValue("puppyName", string.Empty);
 		m_hasBeatenGame = data.GetBoolValue("hasBeatenGame", false);

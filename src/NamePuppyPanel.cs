@@ -46,12 +46,6 @@ public class NamePuppyPanel : MonoBehaviour
 
 		m_confirmButton.onClick.AddListener( delegate() { OnConfirmButtonClicked(); } );
 	}
-
-	private void OnEnable()
-	{
-		m_storyNaming = false;
-		m_nameInput.text = GameStateManager.Instance.PuppyName ?? string.Empty;
-	}
 	#endregion
 
 	#region Private Methods

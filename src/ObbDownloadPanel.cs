@@ -31,11 +31,7 @@ public class ObbDownloadPanel : MonoBehaviour
 		}
 
 		gameObject.SetActive(false);
-
-		if (OnComplete != null)
-		{
-			OnComplete();
-		}
+		OnComplete();
 	}
 	#endregion
 }

@@ -11,7 +11,6 @@ public class PanelManager : MonoBehaviour
 	#region Private Vars
 	private static PanelManager s_instance;
 
-	private Dictionary<string, GameObject> m_panels = new Dictionary<string, GameObject>();
 	private Dictionary<string, GameObject> m_keyPanels = new Dictionary<string, GameObject>();
 	#endregion
 
@@ -37,16 +36,10 @@ public class PanelManager : MonoBehaviour
 	/// </summary>
 	public GameObject GetPanel(string panelName)
 	{
-		GameObject panel;
-		if (m_panels.TryGetValue(panelName, out panel) && panel != null)
-		{
-			return panel;
-		}
 		foreach (Transform child in transform)
 		{
 			if (child.name == panelName)
 			{
-				m_panels[panelName] = child.gameObject;
 				return child.gameObject;
 			}
 		}

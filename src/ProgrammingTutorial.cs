@@ -40,7 +40,6 @@ public class ProgrammingTutorial : MonoBehaviour
 	{
 		Unsubscribe();
 		m_waitingForTrash = false;
-		m_characterPopup = null;
 	}
 
 	/// <summary>
@@ -59,7 +58,13 @@ public class ProgrammingTutorial : MonoBehaviour
 	#region Public Methods
 	public void StartTutorial()
 	{
-		m_movesNeeded = FindMoveTarget().x - m_programmingPanel.Puppy.GridPosition.x;
+		foreach (Cell cell in m_programmingPanel.CellGrid)
+		{
+			if (cell.TutorialID == MoveTargetId)
+			{
+				m_movesNeeded = cell.Position.x - m_programmingPanel.Puppy.GridPosition.x;
+			}
+		}
 		m_programmingPanel.RunPuppyAllowed = false;
 		m_programmingPanel.CommandsAllowed = new List<Command> { Command.Move };
 		m_characterPopup = CharacterPopup.CreatePopup(m_programmingPanel.PopupTransform, Character.CharacterName.Nancy, "PROGRAMMING_TUTORIAL_1", "nd_ch16_pp_01", 1);
@@ -70,18 +75,6 @@ public class ProgrammingTutorial : MonoBehaviour
 	#endregion
 
 	#region Private Methods
-	private IntVector2 FindMoveTarget()
-	{
-		foreach (Cell cell in m_programmingPanel.CellGrid)
-		{
-			if (cell.TutorialID == MoveTargetId)
-			{
-				return cell.Position;
-			}
-		}
-		return new IntVector2(m_programmingPanel.Puppy.GridPosition.x + 1, 0);
-	}
-
 	private void OnAddCommand(Command command)
 	{
 		if (m_programmingPanel.CommandList.Count < m_movesNeeded)

@@ -124,10 +124,6 @@ public class Puppy : MonoBehaviour
 	public void OnEnterCell()
 	{
 		Cell cell = CurrentCell();
-		if (cell == null)
-		{
-			return;
-		}
 		// The first cell entered ends the level introduction.
 		m_animator.SetBool("isInGameplay", true);
 		m_crawling = cell.CellType == CellType.Crawl;
@@ -162,7 +158,7 @@ public class Puppy : MonoBehaviour
 	public void UpdateLayer()
 	{
 		Cell cell = CurrentCell();
-		if (cell != null && cell.HasLayerSwitch && !string.IsNullOrEmpty(cell.LayerSwitch))
+		if (cell.HasLayerSwitch)
 		{
 			m_programmingPanel.AddTransformToLayer(transform, cell.LayerSwitch);
 		}
@@ -186,12 +182,7 @@ public class Puppy : MonoBehaviour
 		{
 			m_programmingPanel = Object.FindObjectOfType<ProgrammingPanel>();
 		}
-		Cell[,] grid = m_programmingPanel == null ? null : m_programmingPanel.CellGrid;
-		if (grid == null || m_gridPosition.y < 0 || m_gridPosition.x < 0 || m_gridPosition.y >= grid.GetLength(0) || m_gridPosition.x >= grid.GetLength(1))
-		{
-			return null;
-		}
-		return grid[m_gridPosition.y, m_gridPosition.x];
+		return m_programmingPanel.CellGrid[m_gridPosition.y, m_gridPosition.x];
 	}
 	#endregion
 }

@@ -40,7 +40,6 @@ public class PuppyProgrammingTechSpawner : MonoBehaviour
 				Object.Destroy(tech);
 			}
 		}
-		m_techObjects.Clear();
 	}
 	#endregion
 }

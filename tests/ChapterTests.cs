@@ -14,9 +14,6 @@ public class ChapterJobTests
 	internal const string ToPages = ToChapters + "click chapter1\n";
 
 	/// <summary>
-	/// The output of each "show", in order.
-	/// </summary>
-	/// <summary>
 	/// A data dir whose save has these chapters' pages completed (the rest of the save is fresh).
 	/// </summary>
 	internal static string SavedDir(string extra, params bool[][] chapters)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -36,9 +37,6 @@ public class CluebookJobTests
 		return script + "wait 5\nclick doneButton\nwait 1\n";
 	}
 
-	/// <summary>
-	/// The output of each show command, in order.
-	/// </summary>
 	[Fact]
 	public void CluebookFromChapterSelectShowsSuspectsAndFoundClues()
 	{
@@ -101,6 +99,24 @@ public class CluebookJobTests
 	}
 
 	[Fact]
+	public void LastPageOutroPlaysOverTheInstrumentalAwardsTeamPlayerAndSkips()
+	{
+		string dir = Harness.NewDataDir();
+		string solve = string.Concat(new[] { "Move", "JumpUp", "Crawl", "Move", "HoverUp", "HoverDown", "Bark" }.Select(c => "click commandBarTransform/Command(Clone)/command" + c + "\n"));
+		string output = Harness.PlayPage(5, 2, "wait 2\n" + solve + "click Puppy(Clone)\nwait 16\nclick doneButton\nwait 1.5\nshow\nwait 1\nshow\nclick CutscenePanel/skipButton\nwait 3\nshow\n", dir, 6.5f);
+		string[] shows = Harness.Shows(output);
+
+		Assert.Contains("> click doneButton\nMusic: title_instrumental", output);
+		Assert.Contains("alexaStoryStoryIcon", shows[0]);
+		Assert.Contains("text \"" + Harness.Line("CUTSCENE_OUTRO_1") + "\"", shows[0]);
+		Assert.DoesNotContain("skipButton", shows[0]);
+		Assert.Contains("skipButton [Button]", shows[1]);
+		// Skipping the outro goes on to the game's closing story.
+		Assert.Contains("text \"" + Harness.Line("CUTSCENE_GAME_COMPLETE_1") + "\"", shows[2]);
+		Assert.Equal(1.0, ((Hashtable)Harness.SaveFile(dir)["charms"])["TEAM_PLAYER"]);
+	}
+
+	[Fact]
 	public void RenamingThePuppyShowsTheNewNameInTheCluebook()
 	{
 		string dataDir = SaveWithChapterOnePages("true,false,false,false,false,false");
@@ -109,6 +125,8 @@ public class CluebookJobTests
 			+ "click closeButton\nwait 1\nclick cluebookButton\nwait 1\nshow\n", dataDir);
 		string[] shows = Harness.Shows(output);
 
+		// No suspect is revealed yet, so the suspects tab stays hidden.
+		Assert.DoesNotContain("suspectsTabButton", shows[0]);
 		Assert.Contains("puppyNameText \"Biscuit\"", shows[0]);
 		Assert.Contains("puppyNameText \"Biscuit\"", shows[1]);
 		Assert.Contains("Biscuit", File.ReadAllText(Path.Combine(dataDir, "save.json")));
@@ -235,15 +253,10 @@ public class CluebookRuleTests
 			Assert.Equal(1, completed);
 			Assert.False(panel.gameObject.activeSelf);
 
-			// Skipped: the skip button waits for its delay, the transition ends it and the outro
-			// awards TEAM_PLAYER.
+			// Skipped: the transition ends it, once, without the final action.
 			CutscenePanel.Display("xml/cutscenes/chapter6/page3outro", () => completed++, true, true, 2f, true);
-			Assert.Equal("title_instrumental", AudioManager.Instance.MusicTrackClipName);
-			Assert.Equal(1f, CharmManager.Instance.Charms["TEAM_PLAYER"]);
-			Player.Wait(1f);
-			Assert.False(panel.Find("skipButton").gameObject.activeSelf);
+			Player.Wait(2.5f);
 			Assert.Equal(1280f, panel.FindRecursive("Nancy").localPosition.x);
-			Player.Wait(1.5f);
 			Player.Execute("click CutscenePanel/skipButton");
 			Player.Execute("click advanceButton");
 			Player.Wait(3f);

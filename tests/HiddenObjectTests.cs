@@ -102,9 +102,6 @@ public class HiddenObjectJobTests
 	}
 
 	/// <summary>
-	/// Opens the page (0-based) with every page before it completed, then runs the script.
-	/// </summary>
-	/// <summary>
 	/// Clicks every object a level may place (the clue ids of the page and the shared ones).
 	/// </summary>
 	private static string FindAll()

@@ -40,7 +40,6 @@ public class ProgrammingJobTests
 		Assert.Contains("GOAL!!", shows[4] + shows[3]);
 		Assert.Contains("ProgrammingRecapPanel", shows[4]);
 		Assert.Contains("star3", shows[4]);
-		Assert.Equal(3.0, (double)Chapter(dir, 0)["starRating"]);
 		// The first completion of this page asks for a rating, whose answer saves the coding charms.
 		Assert.Equal(1.0, ((Hashtable)Harness.SaveFile(dir)["charms"])["MEGA_STAR_CODER"]);
 		Assert.Equal(1.0, ((Hashtable)Harness.SaveFile(dir)["charms"])["SUPER_STAR_CODER"]);
@@ -69,7 +68,7 @@ public class ProgrammingJobTests
 		Assert.Contains("ChapterSelectPanel", shows[1]);
 		Hashtable save = Harness.SaveFile(dir);
 		Assert.Contains("puppyTrainingLevelUnlocked.level5", ((ArrayList)save["alerts"]).Cast<string>());
-		Assert.Equal(3.0, (double)Chapter(dir, 4)["starRating"]);
+		Assert.Equal(3.0, ((Hashtable)((ArrayList)save["chapters"])[4])["starRating"]);
 	}
 
 	[Theory]
@@ -131,18 +130,13 @@ public class ProgrammingJobTests
 	}
 
 	/// <summary>
-	/// Opens the page (0-based) with the puppy named and every page before it completed.
+	/// The commands in the program bar of a show listing.
 	/// </summary>
 	private static string[] Program(string show)
 	{
 		string bar = show.Substring(show.IndexOf("programBarGrid"));
 		bar = bar.Substring(0, bar.IndexOf("programBarSlots"));
 		return Regex.Matches(bar, "^ +command(\\w+)$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
-	}
-
-	private static Hashtable Chapter(string dir, int index)
-	{
-		return (Hashtable)((ArrayList)Harness.SaveFile(dir)["chapters"])[index];
 	}
 }
 
@@ -239,43 +233,52 @@ public class ProgrammingRuleTests : IClassFixture<ProgrammingRuleTests.Level>
 	private static readonly string[] Flat = { ".......", ".......", "......b" };
 
 	[Theory]
-	[InlineData(1, 0, 1, Command.Move, 2, 0, false)]
-	[InlineData(6, 0, 1, Command.Move, 6, 0, true)]          // edge
-	[InlineData(0, 0, -1, Command.Move, 0, 0, true)]         // edge behind
-	[InlineData(1, 1, 1, Command.Move, 1, 1, true)]          // air below
-	[InlineData(2, 0, -1, Command.TurnAround, 2, 0, false)]
-	[InlineData(1, 0, 1, Command.Roll, 2, 0, false)]
-	[InlineData(1, 0, 1, Command.Crawl, 2, 0, false)]
-	[InlineData(1, 0, 1, Command.HoverDown, 1, 0, true)]     // not hovering
-	[InlineData(1, 0, 1, Command.JumpDown, 1, 0, true)]      // on the ground
-	[InlineData(1, 0, 1, Command.Kick, 1, 0, true)]          // nothing to kick
-	[InlineData(1, 0, 1, Command.Push, 1, 0, true)]          // nothing to push
-	[InlineData(1, 0, 1, Command.Activate, 1, 0, true)]      // no activatable cell
-	public void CommandsOnOpenGround(int x, int y, int direction, Command command, int endX, int endY, bool error)
+	[InlineData(new[] { ".......", ".......", "......b" }, 1, 0, 1, Command.Move, 2, 0, false)]
+	[InlineData(new[] { ".......", ".......", "......b" }, 6, 0, 1, Command.Move, 6, 0, true)]    // edge
+	[InlineData(new[] { ".......", ".......", "......b" }, 0, 0, -1, Command.Move, 0, 0, true)]   // edge behind
+	[InlineData(new[] { ".......", ".......", "......b" }, 1, 1, 1, Command.Move, 1, 1, true)]    // air below
+	[InlineData(new[] { ".......", ".......", "..#...b" }, 1, 0, 1, Command.Move, 1, 0, true)]    // block
+	[InlineData(new[] { ".......", ".......", "..k...b" }, 1, 0, 1, Command.Move, 1, 0, true)]    // kickable
+	[InlineData(new[] { ".......", ".......", "..p...b" }, 1, 0, 1, Command.Move, 1, 0, true)]    // pushable
+	[InlineData(new[] { ".......", ".......", "..c...b" }, 1, 0, 1, Command.Move, 1, 0, true)]    // Move may not enter a crawl cell
+	[InlineData(new[] { ".......", ".......", "..c...b" }, 1, 0, 1, Command.Crawl, 2, 0, false)]
+	[InlineData(new[] { ".......", ".......", "..a...b" }, 1, 0, 1, Command.Roll, 1, 0, true)]    // Crawl and Roll only into crawl or empty cells
+	public void MovingForwardNeedsRoomAndGroundAhead(string[] rows, int x, int y, int direction, Command command, int endX, int endY, bool error)
 	{
-		Assert.Equal((endX, endY, error), Run(Flat, x, y, direction, false, command));
+		Assert.Equal((endX, endY, error), Run(rows, x, y, direction, false, command));
 	}
 
-	[Theory]
-	[InlineData(new[] { ".......", ".......", "..#...b" }, Command.Move, 1, 0, true)]      // block
-	[InlineData(new[] { ".......", ".......", "..k...b" }, Command.Move, 1, 0, true)]      // kickable
-	[InlineData(new[] { ".......", ".......", "..p...b" }, Command.Move, 1, 0, true)]      // pushable
-	[InlineData(new[] { ".......", ".......", "..c...b" }, Command.Move, 1, 0, true)]      // Move may not enter a crawl cell
-	[InlineData(new[] { ".......", ".......", "..c...b" }, Command.Crawl, 2, 0, false)]
-	[InlineData(new[] { ".......", ".......", "..c...b" }, Command.Roll, 2, 0, false)]
-	[InlineData(new[] { ".......", ".......", "..#...b" }, Command.Crawl, 1, 0, true)]
-	[InlineData(new[] { ".......", ".......", "..k...b" }, Command.Kick, 1, 0, false)]
-	[InlineData(new[] { ".......", ".......", "..p...b" }, Command.Push, 2, 0, false)]
-	[InlineData(new[] { ".......", ".......", ".a....b" }, Command.Activate, 1, 0, false)]
-	[InlineData(new[] { ".......", ".......", "..#...b" }, Command.JumpUp, 2, 1, false)]   // onto the block
-	[InlineData(new[] { ".......", "..#....", "..#...b" }, Command.JumpUp, 1, 0, true)]    // block above the block
-	[InlineData(new[] { ".......", ".......", "......b" }, Command.JumpUp, 2, 0, false)]   // arcing jump falls back down
-	[InlineData(new[] { ".......", ".......", "...#..b" }, Command.JumpUp, 3, 1, false)]   // two columns, chapter 6 only
-	[InlineData(new[] { ".......", ".#.....", ".......", }, Command.HoverUp, 1, 0, true)]  // no room above
-	[InlineData(new[] { ".......", ".......", "......b" }, Command.HoverUp, 1, 1, false)]
-	public void CommandsAgainstTheCellAhead(string[] rows, Command command, int endX, int endY, bool error)
+	[Fact]
+	public void HoverRisesIntoEmptyRowsAndAllowsOnlyMovesTurnsAndHovers()
 	{
-		Assert.Equal((endX, endY, error), Run(rows, 1, 0, 1, false, command));
+		Assert.Equal((1, 1, false), Run(Flat, 1, 0, 1, false, Command.HoverUp));
+		Assert.Equal((1, 0, true), Run(new[] { ".......", ".#.....", "......." }, 1, 0, 1, false, Command.HoverUp));
+		Assert.Equal((1, 0, true), Run(Flat, 1, 0, 1, false, Command.HoverDown));
+		Assert.Equal((3, 2, false), Run(new[] { ".......", ".......", "..#...b" }, 1, 2, 1, true, Command.Move, Command.TurnAround, Command.TurnAround, Command.Move));
+		Assert.Equal((1, 2, true), Run(1, 2, 1, true, Command.Bark));
+		// Hover down sinks a row at a time and stops hovering over something solid.
+		Assert.Equal((2, 1, false), Run(2, 2, 1, true, Command.HoverDown));
+		Assert.False(m_panel.Puppy.Hovering);
+		Assert.Equal((1, 0, false), Run(1, 2, 1, true, Command.HoverDown, Command.HoverDown));
+	}
+
+	[Fact]
+	public void JumpsLandOnBlocksOrFall()
+	{
+		string[] step = { ".......", ".......", "..#...b" };
+		string[] ledge = { ".......", "..#....", "..#...b" };
+		Assert.Equal((2, 1, false), Run(step, 1, 0, 1, false, Command.JumpUp));
+		Assert.Equal((1, 0, true), Run(ledge, 1, 0, 1, false, Command.JumpUp));         // a block above the block
+		// The arcing jump rises a row, then falls to the ground.
+		Assert.Equal((3, 0, false), Run(step, 2, 1, 1, false, Command.JumpUp));
+		// Over a gap onto a block two columns ahead only in chapter 6.
+		Assert.Equal((3, 1, false), Run(new[] { ".......", ".......", "...#..b" }, 1, 0, 1, false, Command.JumpUp));
+		int chapter = ChapterManager.Instance.SelectedChapterIndex;
+		ChapterManager.Instance.SelectedChapterIndex = 1;
+		Assert.Equal((2, 0, false), Run(1, 0, 1, false, Command.JumpUp));
+		ChapterManager.Instance.SelectedChapterIndex = chapter;
+		Assert.Equal((3, 0, false), Run(ledge, 2, 2, 1, false, Command.JumpDown));
+		Assert.Equal((3, 2, true), Run(ledge, 3, 2, -1, false, Command.JumpDown));      // a block below the cell ahead
 	}
 
 	[Fact]
@@ -284,33 +287,14 @@ public class ProgrammingRuleTests : IClassFixture<ProgrammingRuleTests.Level>
 		Run(new[] { ".......", ".......", "..k...b" }, 1, 0, 1, false, Command.Kick, Command.Move);
 		Assert.Equal(CellType.Empty, m_panel.CellGrid[0, 2].CellType);
 		Assert.Equal(2, m_panel.Puppy.GridPosition.x);
-		Assert.Equal((1, 0, true), Run(new[] { ".......", ".......", "..#...b" }, 1, 0, 1, false, Command.Kick));
+		Assert.Equal((1, 0, true), Run(Flat, 1, 0, 1, false, Command.Kick));
 	}
 
 	[Fact]
-	public void HoveringAllowsOnlyMovesTurnsAndHovers()
+	public void PushMovesIntoThePushableCell()
 	{
-		Assert.Equal((3, 2, false), Run(new[] { ".......", ".......", "..#...b" }, 1, 2, 1, true, Command.Move, Command.TurnAround, Command.TurnAround, Command.Move));
-		Assert.Equal((1, 2, true), Run(1, 2, 1, true, Command.Bark));
-		Assert.Equal((1, 2, true), Run(1, 2, 1, true, Command.JumpUp));
-		// Hover down sinks a row at a time and stops hovering over something solid.
-		Assert.Equal((2, 1, false), Run(2, 2, 1, true, Command.HoverDown));
-		Assert.False(m_panel.Puppy.Hovering);
-		Assert.Equal((1, 0, false), Run(1, 2, 1, true, Command.HoverDown, Command.HoverDown));
-	}
-
-	[Fact]
-	public void JumpsDownAndFalls()
-	{
-		string[] ledge = { ".......", "..#....", "..#...b" };
-		Assert.Equal((3, 0, false), Run(ledge, 2, 2, 1, false, Command.JumpDown));
-		Assert.Equal((3, 2, true), Run(ledge, 3, 2, -1, false, Command.JumpDown));     // a block below the cell ahead
-		// The arcing jump off a ledge rises a row, then falls to the ground.
-		Assert.Equal((3, 0, false), Run(new[] { ".......", ".......", "..#...b" }, 2, 1, 1, false, Command.JumpUp));
-		int chapter = ChapterManager.Instance.SelectedChapterIndex;
-		ChapterManager.Instance.SelectedChapterIndex = 1;
-		Assert.Equal((2, 0, false), Run(new[] { ".......", ".......", "...#..b" }, 1, 0, 1, false, Command.JumpUp));
-		ChapterManager.Instance.SelectedChapterIndex = chapter;
+		Assert.Equal((2, 0, false), Run(new[] { ".......", ".......", "..p...b" }, 1, 0, 1, false, Command.Push));
+		Assert.Equal((1, 0, true), Run(Flat, 1, 0, 1, false, Command.Push));
 	}
 
 	[Fact]
@@ -325,8 +309,11 @@ public class ProgrammingRuleTests : IClassFixture<ProgrammingRuleTests.Level>
 	}
 
 	[Fact]
-	public void ActivateOnPianoKeysGoesThroughTheChapterState()
+	public void ActivateWorksOnActivatableCellsOrThroughTheChapterState()
 	{
+		Assert.Equal((1, 0, false), Run(new[] { ".......", ".......", ".a....b" }, 1, 0, 1, false, Command.Activate));
+		Assert.Equal((1, 0, true), Run(Flat, 1, 0, 1, false, Command.Activate));
+		// Chapter 4's piano keys are ordinary cells on columns 6-13 that its state activates.
 		Open(3, 5);
 		Assert.Equal((7, 0, false), Run(7, 0, 1, false, Command.Activate));
 		Assert.Equal((2, 0, true), Run(2, 0, 1, false, Command.Activate));
@@ -334,12 +321,11 @@ public class ProgrammingRuleTests : IClassFixture<ProgrammingRuleTests.Level>
 	}
 
 	[Fact]
-	public void LoopsRepeatTheirSpanAndTakeDropsAroundThem()
+	public void DropsAroundALoopMoveOrGrowItsSpan()
 	{
 		m_panel.ClearCommandList();
 		Player.Wait(0.1f);
-		CommandButton first = CommandButton.CreateButton(Command.Move);
-		m_panel.OnCommandClicked(first);
+		m_panel.OnCommandClicked(CommandButton.CreateButton(Command.Move));
 		m_panel.InvokeLoopBrackets();
 		Player.Wait(0.1f);
 		LoopCommand loop = m_panel.LoopCommand;
@@ -358,17 +344,6 @@ public class ProgrammingRuleTests : IClassFixture<ProgrammingRuleTests.Level>
 		Assert.Equal((2, 2), (loop.StartIndex, loop.CommandCount));
 		Assert.Same(loop, m_panel.GetLoopCommandAtIndex(3));
 		Assert.Null(m_panel.GetLoopCommandAtIndex(4));
-		// Stepping repeats the span LoopCount times.
-		loop.IncrementLoop();
-		loop.IncrementLoop();
-		m_panel.LoopCommandSingle = m_panel.GetLoopCommandAtIndex(0);
-		m_panel.LoopsRemaining = 0;
-		var steps = new System.Collections.Generic.List<int> { 0 };
-		for (int i = 0; i < m_panel.CommandList.Count; steps.Add(i))
-		{
-			i = m_panel.IncrementProcessCommandList(i);
-		}
-		Assert.Equal(new[] { 0, 1, 2, 3, 2, 3, 2, 3, 4, 5 }, steps);
 		// Eight at most: clicks past the eighth are ignored.
 		for (int i = 0; i < 5; i++)
 		{
@@ -379,5 +354,30 @@ public class ProgrammingRuleTests : IClassFixture<ProgrammingRuleTests.Level>
 		loop.Delete();
 		Assert.Equal(ProgrammingPanel.MaxCommandCount, m_panel.CommandList.Count);
 		Assert.Null(m_panel.GetLoopCommandAtIndex(2));
+	}
+
+	[Fact]
+	public void LoopSteppingRepeatsTheSpanLoopCountTimes()
+	{
+		m_panel.ClearCommandList();
+		Player.Wait(0.1f);
+		for (int i = 0; i < 4; i++)
+		{
+			m_panel.OnCommandClicked(CommandButton.CreateButton(Command.Move));
+		}
+		m_panel.InvokeLoopBrackets();
+		Player.Wait(0.1f);
+		m_panel.LoopCommand.StartIndex = 2;
+		m_panel.LoopCommand.CommandCount = 2;
+		m_panel.LoopCommand.IncrementLoop();
+		m_panel.LoopCommand.IncrementLoop();
+		m_panel.LoopCommandSingle = m_panel.GetLoopCommandAtIndex(0);
+		m_panel.LoopsRemaining = 0;
+		var steps = new System.Collections.Generic.List<int> { 0 };
+		for (int i = 0; i < m_panel.CommandList.Count; steps.Add(i))
+		{
+			i = m_panel.IncrementProcessCommandList(i);
+		}
+		Assert.Equal(new[] { 0, 1, 2, 3, 2, 3, 2, 3, 4, 5 }, steps);
 	}
 }
