@@ -91,6 +91,22 @@ public static partial class MainScene
 		}
 	}
 
+	/// <summary>
+	/// A recap panel with its header, three stars and done button; the caller adds the rest and wires it.
+	/// </summary>
+	private static T RecapPanel<T>(string name, Transform canvas) where T : RecapPanel
+	{
+		T recap = Build.Panel<T>(name, canvas);
+		Build.Text("goodJobHeader", recap.transform);
+		Transform stars = Build.Node("stars", recap.transform).transform;
+		for (int i = 0; i < 3; i++)
+		{
+			Build.Image("star" + (i + 1), stars).gameObject.AddComponent<HiddenObjectRecapStar>();
+		}
+		Build.Button("doneButton", recap.transform);
+		return recap;
+	}
+
 	private static GameObject Root(string name, params Type[] components)
 	{
 		GameObject go = Build.Node(name, null);

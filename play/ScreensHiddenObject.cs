@@ -90,15 +90,8 @@ public static partial class MainScene
 			TutorialEvent(3.5f, tutorial.WaitForUserClick) });
 		Build.Wire(panel);
 
-		HiddenObjectRecapPanel recap = Build.Panel<HiddenObjectRecapPanel>("HiddenObjectRecapPanel", canvas);
-		Build.Text("goodJobHeader", recap.transform);
+		HiddenObjectRecapPanel recap = RecapPanel<HiddenObjectRecapPanel>("HiddenObjectRecapPanel", canvas);
 		Build.Node("foundObjectsRoot", recap.transform);
-		Transform stars = Build.Node("stars", recap.transform).transform;
-		for (int i = 0; i < 3; i++)
-		{
-			Build.Image("star" + (i + 1), stars).gameObject.AddComponent<HiddenObjectRecapStar>();
-		}
-		Build.Button("doneButton", recap.transform);
 		Build.Wire(recap);
 	}
 

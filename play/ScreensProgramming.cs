@@ -127,15 +127,7 @@ public static partial class MainScene
 		Build.Set(commands, "m_gridItemPrefab", Resources.Load("prefabs/PuppyCommandGridItem"));
 		Build.Wire(commands);
 
-		ProgrammingRecapPanel recap = Build.Panel<ProgrammingRecapPanel>("ProgrammingRecapPanel", canvas);
-		Build.Text("goodJobHeader", recap.transform);
-		Transform stars = Build.Node("stars", recap.transform).transform;
-		for (int i = 0; i < 3; i++)
-		{
-			Build.Image("star" + (i + 1), stars).gameObject.AddComponent<HiddenObjectRecapStar>();
-		}
-		Build.Button("doneButton", recap.transform);
-		Build.Wire(recap);
+		Build.Wire(RecapPanel<ProgrammingRecapPanel>("ProgrammingRecapPanel", canvas));
 	}
 
 	/// <summary>
