@@ -67,7 +67,7 @@ public static partial class MainScene
 		Transform charmList = Build.Node("charms", charms.transform).transform;
 		foreach (string charmId in CharmManager.Instance.Charms.Keys)
 		{
-			Build.Label(charmId, charmList, "CHARM_" + charmId);
+			Build.Node("earned", Build.Label(charmId, charmList, "CHARM_" + charmId).transform);
 		}
 		Build.Node("popup", charms.transform);
 		Build.MenuButton("backButton", charms.transform, "MENU_BACK");

@@ -22,6 +22,7 @@ public class ActionTimeline : MonoBehaviour
 	private float m_elapsed;
 	private int m_nextIndex;
 	private bool m_running;
+	private bool m_isPaused;
 
 	public void Begin()
 	{
@@ -37,9 +38,31 @@ public class ActionTimeline : MonoBehaviour
 		m_running = false;
 	}
 
+	private void OnEnable()
+	{
+		GameStateManager.GamePause += OnGamePause;
+		GameStateManager.GameUnpause += OnGameUnpause;
+	}
+
+	private void OnDisable()
+	{
+		GameStateManager.GamePause -= OnGamePause;
+		GameStateManager.GameUnpause -= OnGameUnpause;
+	}
+
+	private void OnGamePause()
+	{
+		m_isPaused = true;
+	}
+
+	private void OnGameUnpause()
+	{
+		m_isPaused = false;
+	}
+
 	private void Update()
 	{
-		if (!m_running || GameStateManager.Instance.GamePaused)
+		if (!m_running || m_isPaused)
 		{
 			return;
 		}

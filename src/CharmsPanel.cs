@@ -12,6 +12,9 @@ public class CharmsPanel : MonoBehaviour {
 	[SerializeField]
 	private GameObject m_popup;
 
+	[SerializeField]
+	private Transform m_charms;
+
 	private bool m_returningToGameplay = false;
 
 	private bool m_showRatePromptOnDisable = false;
@@ -52,6 +55,8 @@ public class CharmsPanel : MonoBehaviour {
 
 		int count = CharmManager.Instance.Charms.Count;
 		for(int i = 0; i < count; i++) {
+			Transform charm = m_charms.GetChild(i);
+			charm.Find("earned").gameObject.SetActive(CharmManager.Instance.Charms[charm.name] >= 1f);
 		}
 
 		GoogleAnalyticsV4.instance.LogScreen("Charms Screen");

@@ -77,7 +77,9 @@ public class PageSelectPanel : MonoBehaviour
 			{
 				case ChapterPage.GameType.DressUp:
 					PanelManager.Instance.SwitchPanel( gameObject, "DressUpPanel" );
-					PanelManager.Instance.GetPanel( "DressUpPanel" ).GetComponent<DressUpPanel>().ShowTutorialIfRelevant();
+					DressUpPanel dressUpPanel = PanelManager.Instance.GetPanel( "DressUpPanel" ).GetComponent<DressUpPanel>();
+					dressUpPanel.HideTutorial();
+					dressUpPanel.ShowTutorialIfRelevant();
 					break;
 				case ChapterPage.GameType.HiddenObject:
 					PanelManager.Instance.SwitchPanel( gameObject, "HiddenObjectPanel" );

@@ -15,6 +15,7 @@ public class Puppy : MonoBehaviour
 	private bool m_crawling;
 	private bool m_readyToExecuteNextCommand = true;
 	private bool m_hasReachedGoal;
+	private bool m_isPaused;
 	private Animator m_animator;
 	private RectTransform m_rectTransform;
 	private ITween<Vector2> m_tween;
@@ -108,12 +109,24 @@ public class Puppy : MonoBehaviour
 		State = new IdleState(this);
 	}
 
+	private void OnEnable()
+	{
+		GameStateManager.GamePause += OnGamePause;
+		GameStateManager.GameUnpause += OnGameUnpause;
+	}
+
+	private void OnDisable()
+	{
+		GameStateManager.GamePause -= OnGamePause;
+		GameStateManager.GameUnpause -= OnGameUnpause;
+	}
+
 	/// <summary>
 	/// The state's timers stand still while the game is paused.
 	/// </summary>
 	private void Update()
 	{
-		if (m_state != null && !GameStateManager.Instance.GamePaused)
+		if (m_state != null && !m_isPaused)
 		{
 			m_state.OnUpdate();
 		}
@@ -176,6 +189,16 @@ public class Puppy : MonoBehaviour
 	#endregion
 
 	#region Private Methods
+	private void OnGamePause()
+	{
+		m_isPaused = true;
+	}
+
+	private void OnGameUnpause()
+	{
+		m_isPaused = false;
+	}
+
 	private Cell CurrentCell()
 	{
 		if (m_programmingPanel == null)

@@ -78,15 +78,16 @@ public static class Harness
 	}
 
 	/// <summary>
-	/// Plays a page from a save where every page before it is completed and the puppy is Rex.
+	/// Plays a page from a save where every page before it is completed and the puppy is Rex, after
+	/// the title's own commands.
 	/// </summary>
-	public static string PlayPage(int chapter, int page, string script, string dir = null, float wait = 3f)
+	public static string PlayPage(int chapter, int page, string script, string dir = null, float wait = 3f, string title = "")
 	{
 		dir = dir ?? NewDataDir();
 		IEnumerable<string> chapters = Enumerable.Range(0, chapter + 1).Select(c => "{\"pagesCompleted\":["
 			+ string.Join(",", Enumerable.Range(0, 6).Select(i => c < chapter || i < page ? "true" : "false")) + "]}");
 		File.WriteAllText(Path.Combine(dir, "save.json"), "{\"puppyName\":\"Rex\",\"chapters\":[" + string.Join(",", chapters) + "]}");
-		return Play("wait 3\nclick TitlePanel/playButton\nwait 2\nclick chapter" + (chapter + 1) + "\nwait 1\nclick page" + (page + 1)
+		return Play("wait 3\n" + title + "click TitlePanel/playButton\nwait 2\nclick chapter" + (chapter + 1) + "\nwait 1\nclick page" + (page + 1)
 			+ "\nwait " + wait.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n" + script, dir);
 	}
 }

@@ -21,6 +21,8 @@ public class ProgrammingJobTests
 	}
 
 	private const string Tile = "click commandBarTransform/Command(Clone)/command";
+	private const string LastPageSolution = "wait 2\n" + Tile + "Move\n" + Tile + "JumpUp\n" + Tile + "Crawl\n" + Tile + "Move\n" + Tile + "HoverUp\n"
+		+ Tile + "HoverDown\n" + Tile + "Bark\nclick Puppy(Clone)\nwait 16\n";
 
 	[Fact]
 	public void ProgrammingPageTeachesRunsAndReachesTheGoalWithItsStars()
@@ -77,13 +79,20 @@ public class ProgrammingJobTests
 		+ Tile + "Activate\n" + Tile + "Move\n" + Tile + "Activate\nclick Puppy(Clone)\nwait 14\nclick trashButton\n" + Tile + "Move\n" + Tile + "Move\n" + Tile + "Activate\n"
 		+ Tile + "Move\n" + Tile + "Move\n" + Tile + "Activate\nclick Puppy(Clone)\nwait 12\nshow\n", "CHAPTER_4_GOOD_JOB", "Sfx: sfx_floor_piano_g_2")]
 	[InlineData(4, 5, "show\n", "PUPPY_PROGRAMMING_PUSH_WAGON", "commandPush")]
-	[InlineData(5, 2, "wait 2\n" + Tile + "Move\n" + Tile + "JumpUp\n" + Tile + "Crawl\n" + Tile + "Move\n" + Tile + "HoverUp\n" + Tile + "HoverDown\n"
-		+ Tile + "Bark\nclick Puppy(Clone)\nwait 16\nshow\n", "CHAPTER_6_GOOD_JOB", "Sfx: puppy_bark")]
+	[InlineData(5, 2, LastPageSolution + "show\n", "CHAPTER_6_GOOD_JOB", "Sfx: puppy_bark")]
 	public void EachChapterHasItsOwnLesson(int chapter, int page, string script, string lineId, string expected)
 	{
 		string output = PlayPage(chapter, page, script, null, chapter == 4 ? 4.5f : 6.5f);
 		Assert.Contains("\"" + Harness.Line(lineId) + "\"", output);
 		Assert.Contains(expected, output);
+	}
+
+	[Fact]
+	public void ProgramReachesItsGoalAfterCharmsClosedTheTitleOptions()
+	{
+		string output = Harness.PlayPage(5, 2, LastPageSolution, null, 6.5f,
+			"click TitlePanel/optionsButton\nclick TitleOptionsPanel/charmsButton\nclick CharmsPanel/backButton\n");
+		Assert.Contains("GOAL!!", output);
 	}
 
 	[Fact]
@@ -113,6 +122,7 @@ public class ProgrammingJobTests
 		Assert.Contains("levelNumberTextField \"3\"", shows[1]);
 		Assert.Contains("ppTech0", shows[1]);
 		Assert.Contains("Elevator Moved", shows[1]);
+		Assert.Contains("Sfx: ui_star_earned_1", shows[1]);
 		Assert.Contains("CluebookPanel", shows[2]);
 		Assert.DoesNotContain("puppyTrainingLevelUnlocked.level3", ((ArrayList)Harness.SaveFile(dir)["alerts"]).Cast<string>());
 		Assert.Contains("commandJumpUp", shows[3]);

@@ -118,15 +118,20 @@ public class TitleJobTests
 	}
 
 	[Fact]
-	public void CharmsPanelOpensClosesAndCharmsAreSaved()
+	public void CharmsPanelMarksTheEarnedCharmsEachTimeItOpensAndTheyAreSaved()
 	{
 		string dir = Harness.NewDataDir();
-		File.WriteAllText(Path.Combine(dir, "save.json"), "{\"charms\":{\"EAGLE_EYES\":1}}");
 		string[] shows = Harness.Shows(Harness.Play("wait 3\nclick TitlePanel/charmsButton\nshow\nclick CharmsPanel/backButton\nshow\n"
-			+ "click TitlePanel/optionsButton\nclick musicButton\n", dir));
+			+ "click TitlePanel/playButton\nwait 1.5\nclick chapter1\nclick page1\nwait 1.5\nclick closeButton\nclick DressUpPanel/doneButton\n"
+			+ "click cameraButton\nwait 1\nclick PhotoPanel/closeButton\nclick hideDuringSnapshot/doneButton\nwait 1.5\n"
+			+ "click PageSelectPanel/backButton\nwait 1.5\nclick ChapterSelectPanel/charmsButton\nshow\n", dir));
 		Assert.Contains("CharmsPanel", shows[0]);
+		Assert.DoesNotContain("earned", shows[0]);
 		Assert.DoesNotContain("CharmsPanel", shows[1]);
-		Assert.Equal(1.0, (double)((Hashtable)Harness.SaveFile(dir)["charms"])["EAGLE_EYES"]);
+		Assert.Contains("SNAP_SHOT_ARTIST \"Snap Shot Artist\"\n        earned\n      LOOP \"Loop\"\n      CASE_STARTER", shows[2]);
+		Assert.Single(Regex.Matches(shows[2], "earned"));
+		Assert.Equal(1.0, (double)((Hashtable)Harness.SaveFile(dir)["charms"])["SNAP_SHOT_ARTIST"]);
+		Assert.Contains("SNAP_SHOT_ARTIST \"Snap Shot Artist\"\n        earned", Harness.Play("wait 3\nclick TitlePanel/charmsButton\nshow\n", dir));
 	}
 
 	/// <summary>
