@@ -133,9 +133,12 @@ public class ChapterRuleTests
 	[Fact]
 	public void PagesAndChaptersUnlockInOrder()
 	{
+		// Every page of chapter 1 but the last still keeps chapter 2 locked.
+		SetChapterCompleted(0, true);
+		ChapterManager.Instance.GetChapterAtIndex(0).GetPageAtIndex(5).Completed = false;
 		PanelManager.Instance.AddPanel("ChapterSelectPanel");
 		Assert.False(Playable("chapter2"));
-		SetChapterCompleted(0, true);
+		ChapterManager.Instance.GetChapterAtIndex(0).GetPageAtIndex(5).Completed = true;
 		PanelManager.Instance.RemovePanel("ChapterSelectPanel");
 		PanelManager.Instance.AddPanel("ChapterSelectPanel");
 		Assert.True(Playable("chapter2"));

@@ -183,7 +183,7 @@ public class TitleJobTests
 }
 
 /// <summary>
-/// Issue 3 rules in the booted game: the save file, alerts, chapter unlocking and image batches.
+/// Issue 3 rules in the booted game: the save file, alerts and image batches.
 /// </summary>
 [Collection("Game")]
 public class TitleRuleTests
@@ -244,25 +244,6 @@ public class TitleRuleTests
 		Assert.False(alerts.AlertExists("puppyTraining"));
 		alerts.RemoveAlert("puppyTrainingLevelUnlocked.level4", false);
 		Assert.False(alerts.AlertExists("puppyTrainingLevelUnlocked"));
-	}
-
-	[Fact]
-	public void ChapterUnlocksOnceEveryPageBeforeItIsCompleted()
-	{
-		ChapterManager chapters = ChapterManager.Instance;
-		Chapter first = chapters.GetChapterAtIndex(2);
-		first.ClearSaveData();
-		Assert.Equal(6, chapters.GetNumChapters());
-		Assert.True(chapters.IsChapterUnlockedAtIndex(0));
-		for (int i = 0; i < first.NumPages - 1; i++)
-		{
-			first.GetPageAtIndex(i).Completed = true;
-		}
-		Assert.False(chapters.IsChapterUnlockedAtIndex(3));
-		first.GetPageAtIndex(first.NumPages - 1).Completed = true;
-		Assert.True(chapters.IsChapterUnlockedAtIndex(3));
-		Assert.False(chapters.IsChapterUnlockedAtIndex(4));
-		first.ClearSaveData();
 	}
 
 	[Fact]

@@ -257,13 +257,12 @@ namespace UnityEngine
 
 		public static float time { get { return (float)s_time; } }
 		public static float deltaTime { get; private set; }
-		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 
 		internal static void Advance()
 		{
 			frameCount++;
-			deltaTime = Engine.FrameTime * timeScale;
+			deltaTime = Engine.FrameTime;
 			s_time += deltaTime;
 		}
 	}
@@ -272,20 +271,17 @@ namespace UnityEngine
 	public static class Input
 	{
 		private static bool s_held, s_wasHeld, s_down, s_up;
-		private static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_lastKeys = new HashSet<KeyCode>(), s_keysDown = new HashSet<KeyCode>(), s_keysUp = new HashSet<KeyCode>();
+		private static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_lastKeys = new HashSet<KeyCode>(), s_keysDown = new HashSet<KeyCode>();
 
 		public static Vector3 mousePosition { get; private set; }
 		public static bool multiTouchEnabled { get; set; }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
-		public static Touch GetTouch(int index) { return touches[index]; }
 
 		public static bool GetMouseButton(int button) { return button == 0 && s_held; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && s_up; }
-		public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
 
 		public static void SetMousePosition(Vector3 p) { mousePosition = p; }
 		public static void SetMouseButton(bool held) { s_held = held; }
@@ -308,8 +304,6 @@ namespace UnityEngine
 			s_wasHeld = s_held;
 			s_keysDown.Clear();
 			s_keysDown.UnionWith(s_keys.Except(s_lastKeys));
-			s_keysUp.Clear();
-			s_keysUp.UnionWith(s_lastKeys.Except(s_keys));
 			s_lastKeys.Clear();
 			s_lastKeys.UnionWith(s_keys);
 		}
@@ -341,7 +335,6 @@ namespace UnityEngine
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + Line(message)); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + Line(message)); }
 		public static void LogException(Exception exception) { Life.LogException(exception); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 
 		private static string Line(object message)
 		{

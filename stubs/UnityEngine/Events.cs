@@ -22,11 +22,6 @@ namespace UnityEngine.Events
 			m_calls.RemoveAll(c => c == call);
 		}
 
-		public void RemoveAllListeners()
-		{
-			m_calls.Clear();
-		}
-
 		public void Invoke()
 		{
 			foreach (UnityAction call in m_calls.ToArray())

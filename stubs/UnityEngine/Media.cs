@@ -14,15 +14,11 @@ namespace UnityEngine
 		public int cullingMask = -1;
 		public Color backgroundColor = Color.black;
 		public RenderTexture targetTexture;
-		public float orthographicSize = Screen.height / 2f;
 
 		public static Camera[] allCameras { get { return Life.s_behaviours.OfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray(); } }
 		public static Camera main { get { return allCameras.FirstOrDefault(); } }
 
 		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
-		public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
-		public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
-		public void Render() { }
 	}
 
 	public sealed class Canvas : Behaviour
@@ -124,7 +120,6 @@ namespace UnityEngine
 
 		public void SetTrigger(string name) { Parameters[name] = true; }
 		public void SetBool(string name, bool value) { Parameters[name] = value; }
-		public bool GetBool(string name) { return Parameters.TryGetValue(name, out object v) && v is bool b && b; }
 		public void Play(string stateName) { }
 	}
 

@@ -15,7 +15,7 @@ namespace UnityEngine
 		private static readonly Dictionary<string, Object> s_loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 		private static string s_root;
 
-		/// <summary>Assets/Resources below the working directory (else beside the program).</summary>
+		/// <summary>Assets/Resources below the working directory.</summary>
 		internal static string Root
 		{
 			get
@@ -23,10 +23,6 @@ namespace UnityEngine
 				if (s_root == null)
 				{
 					s_root = Path.Combine(Directory.GetCurrentDirectory(), "Assets", "Resources");
-					if (!Directory.Exists(s_root))
-					{
-						s_root = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources");
-					}
 				}
 				return s_root;
 			}
@@ -351,8 +347,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
-		public static void Quit() { Debug.Log("Application.Quit"); }
 	}
 
 	public static class Caching
