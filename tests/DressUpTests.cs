@@ -54,10 +54,10 @@ public class DressUpJobTests
 	public void TheTutorialIsNotCarriedToTheNextChaptersDressUpPage()
 	{
 		string dir = ChapterJobTests.SavedDir("", new[] { true, true, true, true, true, true });
-		string show = Harness.Play(ToDressUp + "click DressUpPanel/backButton\nwait 1.5\nclick PageSelectPanel/backButton\nwait 1\n"
-			+ "click chapter2\nwait 1\nclick page1\nwait 1.5\nshow\n", dir);
-		Assert.DoesNotContain("tutorial", Harness.Shows(show)[0]);
-		Assert.Contains("doneButton", Harness.Shows(show)[0]);
+		string show = Harness.Shows(Harness.Play(ToDressUp + "click DressUpPanel/backButton\nwait 1.5\nclick PageSelectPanel/backButton\nwait 1\n"
+			+ "click chapter2\nwait 1\nclick page1\nwait 1.5\nshow\n", dir))[0];
+		Assert.DoesNotContain("tutorial", show);
+		Assert.Contains("doneButton", show);
 	}
 
 	[Fact]
