@@ -346,7 +346,6 @@ namespace UnityEngine
 				load.Value.m_done = true;
 			}
 		}
-
 	}
 
 	public static class Caching
