@@ -60,10 +60,13 @@ public class AssetManager {
 	static int s_cachedTextureSize = -1;
 
 	/// <summary>
-	/// Shared by every batch load; each LoadBatch call resets both counters.
+	/// One LoadBatch call's counters, shared by that batch's coroutines only, so batches loading at
+	/// the same time each reach 1 once.
 	/// </summary>
-	static int m_totalLoadCount = 0;
-	static int m_currentLoadedCount = 0;
+	private class BatchProgress {
+		public int TotalLoadCount;
+		public int CurrentLoadedCount;
+	}
 
 	public static void FireEventProgress(float progress)
 	{
@@ -183,6 +186,7 @@ public class AssetManager {
 
 				if (textAsset == null) {
 					Debug.LogError("Error processing " + texture.name + " at " + assetInfo.Path);
+					UnityEngine.Object.Destroy(texture);
 					return null;
 				}
 				texture.LoadImage(textAsset.bytes);
@@ -219,9 +223,8 @@ public class AssetManager {
     private static IEnumerator LoadAssetAsyncCoroutine(string assetName, Action<UnityEngine.Object> onComplete = null) {
         // Defers the load by one frame, so the caller returns before any work runs.
         yield return null;
-        var assetInfo = s_assetInfos[assetName];
-        var loadedObject = Resources.Load(assetInfo.Path);
-        var processedObject = ProcessAsset(assetInfo, loadedObject);
+        // LoadAsset returns the entry another load cached meanwhile, and null for unknown names.
+        var processedObject = LoadAsset(assetName);
 
         if (onComplete != null) {
             onComplete(processedObject);
@@ -262,12 +265,12 @@ public class AssetManager {
         if (s_batchAssetInfos.ContainsKey(batchName)) {
             var batchInfo = s_batchAssetInfos[batchName];
             int loadCount = batchInfo.Count;
-			m_totalLoadCount = loadCount;
-			m_currentLoadedCount = 0;
+			BatchProgress batchProgress = new BatchProgress();
+			batchProgress.TotalLoadCount = loadCount;
 
             for (int i = 0; i < loadCount; i++) {
                 AssetInfo assetInfo = batchInfo[i];
-				GameStateManager.Instance.StartCoroutine(LoadBatchSingleAsync(assetInfo, onComplete));
+				GameStateManager.Instance.StartCoroutine(LoadBatchSingleAsync(assetInfo, batchProgress, onComplete));
             }
         }
     }
@@ -297,7 +300,9 @@ public class AssetManager {
             AssetInfo assetInfo = batchInfo[i];
             ResourceRequest request = Resources.LoadAsync(assetInfo.Path);
             yield return request;
-            ProcessAsset(assetInfo, request.asset);
+            if (!s_assetMap.ContainsKey(assetInfo.Name)) {
+                ProcessAsset(assetInfo, request.asset);
+            }
 
 			float progress = (float)(i + 1) / (float)loadCount;
             FireEventProgress(progress);
@@ -312,7 +317,7 @@ public class AssetManager {
     /// Assets that are already cached still count toward progress, so a partly loaded batch still
     /// reaches 1. Example: 4 assets report 0.25, 0.5, 0.75, 1.
     /// </summary>
-    private static IEnumerator LoadBatchSingleAsync(AssetInfo assetInfo, Action onComplete = null) {
+    private static IEnumerator LoadBatchSingleAsync(AssetInfo assetInfo, BatchProgress batchProgress, Action onComplete = null) {
         yield return null;
 
         if (!s_assetMap.ContainsKey(assetInfo.Name)) {
@@ -320,12 +325,15 @@ public class AssetManager {
 
 		    yield return request;
 		
-		    ProcessAsset(assetInfo, request.asset);
+		    // Another load may have cached the asset while this request was in flight.
+		    if (!s_assetMap.ContainsKey(assetInfo.Name)) {
+			    ProcessAsset(assetInfo, request.asset);
+		    }
         }
 
-		m_currentLoadedCount++;
+		batchProgress.CurrentLoadedCount++;
 
-		float progress = (float)m_currentLoadedCount / (float)m_totalLoadCount;
+		float progress = (float)batchProgress.CurrentLoadedCount / (float)batchProgress.TotalLoadCount;
         FireEventProgress(progress);
 
         if ((progress >= 1.0f) && (onComplete != null))

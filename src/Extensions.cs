@@ -167,11 +167,16 @@ public static class Extensions {
 
 
 	/// <summary>
+	/// One generator for every shuffle, so two shuffles in the same clock tick still differ.
+	/// </summary>
+	private static System.Random s_random = new System.Random();
+
+	/// <summary>
 	/// Fisher–Yates shuffle in place: each position n swaps with a random index from 0..n.
 	/// </summary>
 	public static void Shuffle<T>(this IList<T> list)
 	{
-		System.Random rng = new System.Random();
+		System.Random rng = s_random;
 		int n = list.Count;
 		while (n > 1)
 		{

@@ -35,6 +35,11 @@ public class Strings : MonoBehaviour
 		for (int i = 0; i < count; ++i)
 		{
 			XmlNode node = el.ChildNodes[i];
+			// Comments and other non-element nodes hold no string.
+			if (node.NodeType != XmlNodeType.Element)
+			{
+				continue;
+			}
 			if (m_dictionary.ContainsKey(node.Name))
 			{
 				Debug.LogError("Attempted to add duplicate string: " + node.Name);

@@ -264,6 +264,52 @@ public class TitleRuleTests
 	}
 
 	[Fact]
+	public void BatchesAndLoadsOfOneAssetAtOnceEachCompleteOnce()
+	{
+		// Two batches at once each reach 1 once, and no progress goes past it.
+		int hog = 0, cluebook = 0;
+		float most = 0f;
+		AssetManager.AssetManagerProgressHandler onProgress = progress => most = Math.Max(most, progress);
+		AssetManager.OnProgress += onProgress;
+		AssetManager.UnloadBatch("hog_c0_p1");
+		AssetManager.UnloadBatch("cluebook");
+		AssetManager.LoadBatch("hog_c0_p1", () => hog++);
+		AssetManager.LoadBatch("cluebook", () => cluebook++);
+		Player.Wait(0.5f);
+		AssetManager.OnProgress -= onProgress;
+		Assert.Equal((1, 1, 1f), (hog, cluebook, most));
+
+		// An asset loaded while its batch's request is in flight still completes the batch.
+		AssetManager.UnloadBatch("hog_c0_p1");
+		AssetManager.LoadBatch("hog_c0_p1", () => hog++);
+		Player.Wait(0.01f);
+		AssetManager.LoadAsset("hog_bg_c0_p1");
+		Player.Wait(0.5f);
+		Assert.Equal(2, hog);
+
+		// Two async loads of one uncached asset both get it.
+		List<UnityEngine.Object> loaded = new List<UnityEngine.Object>();
+		AssetManager.UnloadAsset("jackStory");
+		AssetManager.LoadAssetAsync("jackStory", asset => loaded.Add(asset));
+		AssetManager.LoadAssetAsync("jackStory", asset => loaded.Add(asset));
+		Player.Wait(0.1f);
+		Assert.Equal(2, loaded.Count(asset => asset != null));
+		AssetManager.UnloadBatch("hog_c0_p1");
+		AssetManager.UnloadBatch("cluebook");
+		AssetManager.UnloadAsset("jackStory");
+	}
+
+	[Fact]
+	public void StringsAfterCommentsAreKept()
+	{
+		string path = Path.Combine(AppContext.BaseDirectory, "Assets/Resources/xml/strings_with_comments.xml");
+		File.WriteAllText(path, "<strings><!-- one --><BEFORE_COMMENTS>a</BEFORE_COMMENTS><!-- two --><AFTER_COMMENTS>b</AFTER_COMMENTS></strings>");
+		Strings.Parse("xml/strings_with_comments");
+		File.Delete(path);
+		Assert.Equal("b", Strings.Get("AFTER_COMMENTS"));
+	}
+
+	[Fact]
 	public void ShowSpineAttachmentPutsTheNamedAttachmentOnItsSlot()
 	{
 		Spine.SkeletonData data = new Spine.SkeletonData();
