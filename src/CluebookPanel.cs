@@ -129,6 +129,7 @@ public class CluebookPanel : AnimatedPopupPanel {
 
 		// Suspects tab is hidden until at least one suspect is revealed.
 		m_tabs[0].TabButton.gameObject.SetActive(CluebookManager.Instance.GetRevealedSuspects().Count > 0);
+		m_tabs[2].TabButton.gameObject.SetActive(m_showProgrammingTab);
 
 		//select mode
 		switch(m_mode) {

@@ -147,7 +147,7 @@ public class CluebookPanelClueTab : MonoBehaviour {
 			}
 
 			//create click area
-			if(!ChapterManager.Instance.IsChapterUnlockedAtIndex(ChapterIndexes[m_chapterIndex]) || !ChapterManager.Instance.GetChapterAtIndex(m_chapterIndex).GetPageAtIndex(PageIndexes[m_pageIndex]).Completed) {
+			if(!ChapterManager.Instance.IsChapterUnlockedAtIndex(ChapterIndexes[m_chapterIndex]) || !ChapterManager.Instance.GetChapterAtIndex(ChapterIndexes[m_chapterIndex]).GetPageAtIndex(PageIndexes[m_pageIndex]).Completed) {
 				clueImage.Image.material = m_undiscoveredMaterial;
 			} else {
 				Button button = clueImage.gameObject.AddComponent<Button>();
@@ -163,8 +163,8 @@ public class CluebookPanelClueTab : MonoBehaviour {
 			}
 		}
 
-		m_pageText.text = ChapterManager.Instance.GetChapterAtIndex(m_chapterIndex).GetPageAtIndex(PageIndexes[m_pageIndex]).Header;
-		m_pageText.gameObject.SetActive(ChapterManager.Instance.GetChapterAtIndex(m_chapterIndex).GetPageAtIndex(PageIndexes[m_pageIndex]).Completed);
+		m_pageText.text = ChapterManager.Instance.GetChapterAtIndex(ChapterIndexes[m_chapterIndex]).GetPageAtIndex(PageIndexes[m_pageIndex]).Header;
+		m_pageText.gameObject.SetActive(ChapterManager.Instance.GetChapterAtIndex(ChapterIndexes[m_chapterIndex]).GetPageAtIndex(PageIndexes[m_pageIndex]).Completed);
 
 		//control enabled state of next <> buttons
 		m_nextButton.gameObject.SetActive(m_chapterIndex != ChapterIndexes.Count - 1 || m_pageIndex != PageIndexes.Count - 1);
@@ -176,7 +176,7 @@ public class CluebookPanelClueTab : MonoBehaviour {
 
 		m_pageIndex++;
 		// Layout index advances with the page; at the last chapter's end both step back, keeping
-		// the position clamped.
+		// the position clamped. A new chapter starts at its own layout page, chapter * 4.
 		m_layoutIndex++;
 
 		if(m_pageIndex >= PageIndexes.Count) {
@@ -186,6 +186,7 @@ public class CluebookPanelClueTab : MonoBehaviour {
 			} else {
 				m_pageIndex = 0;
 				m_chapterIndex++;
+				m_layoutIndex = m_chapterIndex * 4;
 			}
 		}
 
@@ -207,6 +208,7 @@ public class CluebookPanelClueTab : MonoBehaviour {
 				// Moving back into a previous chapter lands on its last page, using that chapter's
 				// own page count.
 				m_pageIndex = PageIndexes.Count - 1;
+				m_layoutIndex = m_chapterIndex * 4 + m_pageIndex;
 			}
 		}
 

@@ -150,7 +150,11 @@ public class HiddenObject : MonoBehaviour
 	public void PlayHintPulse()
 	{
 		// 0.25s per leg ping-ponged 10 times; particles stop when the loops finish. Calling this
-		// again replaces the stored tween without stopping the old one.
+		// again stops the old pulse before the new one replaces it.
+		if (m_hintPulseTween != null)
+		{
+			m_hintPulseTween.stop();
+		}
 		m_hintPulseTween = m_image.ZKcolorTo(new Color(100.0f / 255.0f, 100.0f / 255.0f, 0.0f/255.0f, 1.0f), 0.25f)
 			.setEaseType(EaseType.Linear)
 			.setLoops(LoopType.PingPong, 10, 0.0f)

@@ -143,7 +143,7 @@ public class HiddenObjectCluebookPanel : MonoBehaviour {
             // Clues are drawn with the undiscovered material unless the chapter is unlocked and
             // the page is completed.
             if (! (ChapterManager.Instance.IsChapterUnlockedAtIndex(ChapterIndexes[m_chapterIndex]) &&
-                   ChapterManager.Instance.GetChapterAtIndex(m_chapterIndex).GetPageAtIndex(PageIndexes[m_pageIndex]).Completed))
+                   ChapterManager.Instance.GetChapterAtIndex(ChapterIndexes[m_chapterIndex]).GetPageAtIndex(PageIndexes[m_pageIndex]).Completed))
             {
                 itemImageComponent.Image.material = m_undiscoveredMaterial;
             }
@@ -175,8 +175,8 @@ public class HiddenObjectCluebookPanel : MonoBehaviour {
             return;
         }
         ++m_pageIndex;
-        // The layout index advances with every page across chapters, so it stays a running page
-        // count while m_pageIndex resets per chapter.
+        // The layout index advances with the page; a new chapter starts at its own layout page,
+        // chapter * 4, matching the page number.
         ++m_layoutIndex;
 
         if (m_pageIndex >= PageIndexes.Count)
@@ -194,6 +194,7 @@ public class HiddenObjectCluebookPanel : MonoBehaviour {
             {
                 m_pageIndex = 0;
                 ++m_chapterIndex;
+                m_layoutIndex = 4 * m_chapterIndex;
             }
         }
 
@@ -223,6 +224,7 @@ public class HiddenObjectCluebookPanel : MonoBehaviour {
                 // Moving back a chapter lands on its last page. Compute this after decrementing
                 // the chapter so PageIndexes reflects the new chapter.
                 m_pageIndex = PageIndexes.Count - 1;
+                m_layoutIndex = 4 * m_chapterIndex + m_pageIndex;
             }
         }
 

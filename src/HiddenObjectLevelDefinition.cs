@@ -5,12 +5,11 @@ using System.IO;
 public class HiddenObjectLevelDefinition : MonoBehaviour
 {
 	/// <summary>
-	/// Reads the level file from a project path relative to the working directory, so it resolves
-	/// only where the Assets folder sits there.
+	/// Reads the level file through Resources, so it resolves in a built player too.
 	/// </summary>
 	public static void LoadDefinitions()
 	{
-		StreamReader r = new StreamReader("Assets/Resources/xml/hidden_object_levels.json");
+		StringReader r = new StringReader((Resources.Load("xml/hidden_object_levels") as TextAsset).text);
 
 		Hashtable h;
 		// MiniJSON yields Hashtable for objects, ArrayList for arrays and double for numbers,

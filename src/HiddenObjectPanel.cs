@@ -220,6 +220,7 @@ public class HiddenObjectPanel : MonoBehaviour
         HintButtonDisabled = false;
 
         m_hintUsed = false;
+        m_numMisses = 0;
         
         m_optionsButton.enabled = true;
 
@@ -424,8 +425,8 @@ public class HiddenObjectPanel : MonoBehaviour
             if (IsInCluebook && cluebookLayout != null)
             {
                 // In cluebook mode the spawn point comes from the layout page, keyed by the slot's
-                // first allowed item rather than by its assigned item.
-                Transform targetTransform = cluebookLayout.GetClueTransformFromLayoutPage(slot.PageIndex, slot.AllowedItems[0]);
+                // assigned item.
+                Transform targetTransform = cluebookLayout.GetClueTransformFromLayoutPage(slot.PageIndex, slot.Item);
                 spawnPosition = targetTransform.transform.position;
                 spawnScale = targetTransform.transform.localScale;
             }
@@ -828,7 +829,9 @@ public class HiddenObjectPanel : MonoBehaviour
         else
         {
             burst.transform.SetParent(m_defaultFrontCanvas.transform);
-            Vector3 localPosition = hiddenObject.transform.localPosition;
+            // The object's world position holds the background's zoom and scroll.
+            burst.transform.position = hiddenObject.transform.position;
+            Vector3 localPosition = burst.transform.localPosition;
             localPosition.z = -1.0f;
             burst.transform.localPosition = localPosition;
         }
@@ -1114,8 +1117,7 @@ public class HiddenObjectPanel : MonoBehaviour
 
         m_numMisses++;
 
-        // Equality means the flash fires once, on the fifth miss. The count is never reset in this
-        // panel.
+        // Equality means the flash fires once, on the fifth miss. The count is reset on enable.
         if (m_numMisses == NumMissedToFlashHintButton)
         {
             FlashHintsButton();

@@ -44,14 +44,14 @@ public class HiddenObjectThumbnail : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Resets the thumbnail to the unfound look before loading, so a reused thumbnail drops the
-	/// previous object's state.
+	/// Sets the thumbnail to the object's found or unfound look before loading, so a reused
+	/// thumbnail drops the previous object's state.
 	/// </summary>
 	public void SetHiddenObject(HiddenObject hiddenObject)
 	{
 		m_hiddenObject = hiddenObject;
 
-		SetBackgroundImageFound(false);
+		SetBackgroundImageFound(hiddenObject.IsFound);
 		m_imageBackground.gameObject.SetActive(true);
 		m_wordsBackground.gameObject.SetActive(false);
 

@@ -93,6 +93,14 @@ public class HiddenObjectJobTests
 	}
 
 	[Fact]
+	public void CluebookFromThePageLeavesOutPuppyTraining()
+	{
+		string show = Harness.Shows(Harness.PlayPage(0, 2, "click clueBookButton\nwait 1\nshow\n"))[0];
+		Assert.Contains("cluesTabButton", show);
+		Assert.DoesNotContain("programmingTabButton", show);
+	}
+
+	[Fact]
 	public void OptionsPauseThePageAndExitReturnsToPageSelect()
 	{
 		string[] shows = Harness.Shows(Harness.PlayPage(0, 2, "click HiddenObjectPanel/optionsButton\nshow\nclick exitButton\nwait 2\nshow\n"));
@@ -215,6 +223,23 @@ public class HiddenObjectRuleTests
 		Assert.True(GameStateManager.Instance.GamePaused);
 		Player.Execute("click GameOptionsPanel/backButton");
 		Assert.False(panel.Paused);
+		Close();
+	}
+
+	[Fact]
+	public void FindingAnObjectBurstsOverItAndEndsEveryHintPulse()
+	{
+		HiddenObjectPanel panel = Open(0, 2);
+		HiddenObject found = panel.HiddenObjects.First(o => o.transform.localPosition.x != 0f);
+		found.PlayHintPulse();
+		Player.Wait(0.3f);
+		found.PlayHintPulse();
+		found.OnClicked();
+		Transform burst = GameObject.Find("FoundObjectBurst(Clone)").transform;
+		Assert.Equal(found.transform.position.x, burst.position.x, 1);
+		Assert.Equal(found.transform.position.y, burst.position.y, 1);
+		Player.Wait(0.6f);
+		Assert.Equal(Color.white, found.Image.color);
 		Close();
 	}
 
