@@ -244,8 +244,7 @@ public class CharacterPopup : UnityEngine.MonoBehaviour {
     }
 
     /// <summary>
-    /// Replaces the shown text and voice on a popup already on screen; an empty vo still leads to a
-    /// play call for "vo/".
+    /// Replaces the shown text and voice on a popup already on screen; an empty vo plays no voice.
     /// </summary>
     public void SayLine(string stringId, string vo = "") {
         if (m_audioTrack != null) {
@@ -259,7 +258,7 @@ public class CharacterPopup : UnityEngine.MonoBehaviour {
         if (voLength != -1f) {
             m_waitTimeRemaining = voLength;
         }
-        m_audioTrack = AudioManager.Instance.PlayResourceSfx("vo/" + m_vo, 1f);
+        m_audioTrack = m_vo != string.Empty ? AudioManager.Instance.PlayResourceSfx("vo/" + m_vo, 1f) : null;
     }
 
     private void OnSkipPressed() {

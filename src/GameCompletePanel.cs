@@ -53,6 +53,8 @@ public class GameCompletePanel : MonoBehaviour {
 	
 	private void OnDisable() {
 		StopAllCoroutines();
+		// A snapshot cut short here would otherwise leave the hidden part hidden.
+		m_hideForSnapshot.gameObject.SetActive( true );
 	}
 	
 	public void OnNextButtonClick() {
@@ -91,7 +93,7 @@ public class GameCompletePanel : MonoBehaviour {
 		m_hideForSnapshot.gameObject.SetActive( true );
 	}
 
-	private void Destroy () {
+	private void OnDestroy () {
 		if (s_instance == this) {
 			s_instance = null;
 		}

@@ -64,6 +64,14 @@ public class SpineToImage : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The render texture is made in Awake for this object alone, so it goes with it.
+	/// </summary>
+	private void OnDestroy()
+	{
+		Destroy(m_renderTexture);
+	}
+
+	/// <summary>
 	/// Where this object's scale is negative, the image gets -1 on that axis so the two flips
 	/// cancel.
 	/// </summary>

@@ -115,6 +115,12 @@ public class TutorialController : MonoBehaviour
 		// Needs Setup to have been called first.
 		RectTransform rt = (RectTransform)m_hiddenObjectPanel.MainTransform;
 
+		// A pan still running is stopped first, so only one tween moves the panel.
+		if (m_panTween != null && m_panTween.isRunning())
+		{
+			m_panTween.stop();
+		}
+
 		// The background moves opposite to the point being shown, so the target is negated and
 		// then clamped to the panel's limits.
 		m_panTween = rt.ZKanchoredPositionTo(m_hiddenObjectPanel.GetClampedBackgroundPosition(new Vector3(-x, -y)), duration).setEaseType(Prime31.ZestKit.EaseType.QuadOut).setCompletionHandler(delegate(ITween<Vector2> tw) {
@@ -137,7 +143,7 @@ public class TutorialController : MonoBehaviour
 		HideFinger();
 	}
 	
-	private void Destroy()
+	private void OnDestroy()
 	{
 		if (_instance == this)
 		{

@@ -22,7 +22,11 @@ public class TutorialFinger : MonoBehaviour
 		RectTransform rt = (RectTransform)transform;
 		Debug.Log(rt);
 		// The completion handler drops the reference, so OnDisable only stops a tween that is
-		// still tracked.
+		// still tracked. A move still running is stopped first.
+		if (m_tween != null && m_tween.isRunning())
+		{
+			m_tween.stop();
+		}
 		m_tween = rt.ZKanchoredPositionTo(new Vector3(x, y), duration).setDelay(delay).setEaseType(Prime31.ZestKit.EaseType.Linear).setCompletionHandler(delegate(ITween<Vector2> tw) {
 			m_tween = null;
 		});

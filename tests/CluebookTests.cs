@@ -226,6 +226,16 @@ public class CluebookRuleTests
 	}
 
 	[Fact]
+	public void PuppyPortraitFreesItsRenderTextureWithIt()
+	{
+		SpineToImage portrait = new GameObject("portrait").AddComponent<SpineToImage>();
+		Texture texture = portrait.GetComponentInChildren<UnityEngine.UI.RawImage>().texture;
+		UnityEngine.Object.Destroy(portrait.gameObject);
+		Player.Wait(0.1f);
+		Assert.True(texture == null);
+	}
+
+	[Fact]
 	public void CutsceneRunsActionsInOrderAndSkipEndsItOnce()
 	{
 		int finalStarted = 0;
