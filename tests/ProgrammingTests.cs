@@ -279,6 +279,7 @@ public class ProgrammingRuleTests : IClassFixture<ProgrammingRuleTests.Level>
 		string[] ledge = { ".......", "..#....", "..#...b" };
 		Assert.Equal((2, 1, false), Run(step, 1, 0, 1, false, Command.JumpUp));
 		Assert.Equal((1, 0, true), Run(ledge, 1, 0, 1, false, Command.JumpUp));         // a block above the block
+		Assert.Equal((1, 2, true), Run(new[] { "..#....", ".......", "......b" }, 1, 2, 1, false, Command.JumpUp));   // no row above the top
 		// The arcing jump rises a row, then falls to the ground.
 		Assert.Equal((3, 0, false), Run(step, 2, 1, 1, false, Command.JumpUp));
 		// Over a gap onto a block two columns ahead only in chapter 6.
@@ -301,9 +302,15 @@ public class ProgrammingRuleTests : IClassFixture<ProgrammingRuleTests.Level>
 	}
 
 	[Fact]
-	public void PushMovesIntoThePushableCell()
+	public void PushMovesThePushableAndThePuppyIntoItsCell()
 	{
-		Assert.Equal((2, 0, false), Run(new[] { ".......", ".......", "..p...b" }, 1, 0, 1, false, Command.Push));
+		// A cell object that is not a pushable stays, and so does the puppy.
+		Assert.Equal((1, 0, true), Run(new[] { ".......", ".......", "..p...b" }, 1, 0, 1, false, Command.Push));
+		GameObject wagon = new GameObject("wagon", typeof(RectTransform));
+		wagon.AddComponent<PushableObject>().GridCoords = new Vector2(2f, 0f);
+		Assert.Equal((2, 0, false), Run(1, 0, 1, false, Command.Push));
+		Assert.Equal(CellType.Pushable, m_panel.CellGrid[0, 4].CellType);
+		UnityEngine.Object.Destroy(wagon);
 		Assert.Equal((1, 0, true), Run(Flat, 1, 0, 1, false, Command.Push));
 	}
 

@@ -298,6 +298,7 @@ namespace PuppyStates
 				// above the puppy must be free of blocks.
 				if( Puppy.GridPosition.x + 1 * Puppy.Direction < grid.GetLength(1) &&
 					Puppy.GridPosition.x + 1 * Puppy.Direction >= 0 &&
+					Puppy.GridPosition.y + 1 < grid.GetLength(0) &&
 					grid[Puppy.GridPosition.y, Puppy.GridPosition.x + 1 * Puppy.Direction].CellType == CellType.Block &&
 					grid[Puppy.GridPosition.y + 1, Puppy.GridPosition.x + 1 * Puppy.Direction].CellType != CellType.Block &&
 					grid[Puppy.GridPosition.y + 1, Puppy.GridPosition.x].CellType != CellType.Block )
@@ -540,18 +541,26 @@ namespace PuppyStates
 						Cell cell = grid[Puppy.GridPosition.y, Puppy.GridPosition.x + Puppy.Direction];
 						GameObject obj = cell.CellGameObject;
 						PushableObject pushableObject = obj.GetComponent<PushableObject>();
+						bool pushed = false;
 						if( pushableObject != null )
 						{
-							// The object is pushed only when it allows that direction, yet the
-							// puppy moves into the object's cell either way.
+							// The object is pushed only when it allows that direction; else the
+							// puppy stays out of the object's cell.
 							if( Puppy.Direction == 1 && pushableObject.CanPushToRight )
 							{
 								pushableObject.PushToRight();
+								pushed = true;
 							}
 							else if( Puppy.Direction == -1 && pushableObject.CanPushToLeft )
 							{
 								pushableObject.PushToLeft();
+								pushed = true;
 							}
+						}
+						if( !pushed )
+						{
+							OnCommandError();
+							break;
 						}
 						Puppy.GridPosition = new IntVector2( Puppy.GridPosition.x + Puppy.Direction, Puppy.GridPosition.y );
 						puppyTargetPosition.x += Puppy.Direction * cellWidth;
