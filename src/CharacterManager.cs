@@ -108,7 +108,7 @@ public class CharacterManager
         result["GeorgeHash"] = m_characters[Character.CharacterName.George].WriteToHashtable();
         result["BessHash"] = m_characters[Character.CharacterName.Bess].WriteToHashtable();
         // Only Nancy, George and Bess are saved. Tried outfits are joined by commas, so ["a","b"]
-        // becomes "a,b"; an empty list becomes "", which reads back as one empty entry.
+        // becomes "a,b"; an empty list becomes "", which reads back as an empty list.
         result["outfitsTried"] = string.Join(",",m_outfitsTried.ToArray());
         return result;
     }
@@ -131,7 +131,7 @@ public class CharacterManager
                 // longer tracks this state.
                 m_outfitsTried = new List<string>();
 
-                string[] tryList = hashtable["outfitsTried"].ToString().Split(',');
+                string[] tryList = hashtable["outfitsTried"].ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 int length = tryList.Length;
                 for (int i = 0; i < length; i++)
                     m_outfitsTried.Add(tryList[i]);

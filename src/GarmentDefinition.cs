@@ -77,10 +77,13 @@ public class GarmentDefinition
 			
 			XmlNodeList childNodes0 = element.ChildNodes;
 			int count0 = childNodes0.Count;
+			// Counts chapter elements only, so comments between them shift no chapter.
+			int chapterIndex = -1;
 			for (int index0 = 0; index0 < count0; ++index0)
 			{
 				XmlNode childNode = childNodes0[index0];
 				if (childNode.NodeType != XmlNodeType.Element) continue;
+				++chapterIndex;
 				
 				XmlNodeList childNodes1 = childNode.ChildNodes;
 				int count1 = childNodes1.Count;
@@ -98,9 +101,8 @@ public class GarmentDefinition
 						s_garmetDefinitions.Add(def.Name, def);
 					}
 					
-					// index0 counts every child node, comments included, so a comment shifts later
-					// chapters; an index of 6 or more throws because only 6 chapter lists exist.
-					s_characterChapterGarmentDefinitions[characterName][index0].Add(def);
+					// An index of 6 or more throws because only 6 chapter lists exist.
+					s_characterChapterGarmentDefinitions[characterName][chapterIndex].Add(def);
 				}
 			}
 		}
@@ -123,11 +125,11 @@ public class GarmentDefinition
 		string image = xmlNode.Attributes["image"].InnerText;
 		// The thumbnail is always empty because the XML's thumbnail is never read.
 		string thumb = string.Empty;
-		// Category names are parsed ignoring case; offsets use float.Parse with the current
-		// culture.
+		// Category names are parsed ignoring case; offsets use the invariant culture, as the XML
+		// writes them with a decimal point whatever the device's locale.
 		GarmentCategory category = (GarmentCategory)System.Enum.Parse(typeof(GarmentCategory), xmlNode.Attributes["category"].InnerText, true);
-		float imageXOffset = float.Parse(xmlNode.Attributes["xOffset"].InnerText);
-		float imageYOffset = float.Parse(xmlNode.Attributes["yOffset"].InnerText);
+		float imageXOffset = float.Parse(xmlNode.Attributes["xOffset"].InnerText, System.Globalization.CultureInfo.InvariantCulture);
+		float imageYOffset = float.Parse(xmlNode.Attributes["yOffset"].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 		
 		GarmentDefinition definition = new GarmentDefinition(name, image, thumb, category, imageXOffset, imageYOffset);
 		

@@ -142,6 +142,28 @@ public class DressUpRuleTests
 	}
 
 	[Fact]
+	public void GarmentOffsetsReadWithADecimalPointInAnyLocale()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
+		xml.LoadXml("<garment name=\"g\" image=\"g\" category=\"Top\" xOffset=\"1.5\" yOffset=\"-2.25\"/>");
+		System.Globalization.CultureInfo.CurrentCulture = comma;
+		try
+		{
+			GarmentDefinition garment = (GarmentDefinition)typeof(GarmentDefinition).GetMethod("GetFromXmlNode",
+				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { xml.DocumentElement });
+			Assert.Equal((1.5f, -2.25f), (garment.ImageXOffset, garment.ImageYOffset));
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	[Fact]
 	public void EveryGarmentTriedLeavesNoneUntried()
 	{
 		GameStateManager.Instance.ClearSaveData();
