@@ -176,12 +176,11 @@ public static class Extensions {
 	/// </summary>
 	public static void Shuffle<T>(this IList<T> list)
 	{
-		System.Random rng = s_random;
 		int n = list.Count;
 		while (n > 1)
 		{
 			n--;
-			int k = rng.Next(n + 1);
+			int k = s_random.Next(n + 1);
 			T value = list[k];
 			list[k] = list[n];
 			list[n] = value;

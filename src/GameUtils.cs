@@ -6,8 +6,7 @@ public static class GameUtils {
     /// Replaces each %PuppyName% token with the current puppy name and leaves other text unchanged.
     /// </summary>
     public static string ReplaceGameValuesInString(this string text) {
-        text = text.Replace("%PuppyName%", GameStateManager.Instance.PuppyName);
-        return text;
+        return text.Replace("%PuppyName%", GameStateManager.Instance.PuppyName);
     }
 
 }
