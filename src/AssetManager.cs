@@ -98,16 +98,16 @@ public class AssetManager {
             var batchAssetInfoList = new List<AssetInfo>();
             var assets = batch.ChildNodes;
             for (int j = 0; j < assets.Count; j++) {
-                var asset2 = assets[j];
-                if (asset2.NodeType != XmlNodeType.Element) {
+                var assetNode = assets[j];
+                if (assetNode.NodeType != XmlNodeType.Element) {
                     continue;
                 }
 
-                string name = asset2.Attributes["name"].InnerText;
-                string path = asset2.Attributes["path"].InnerText;
+                string name = assetNode.Attributes["name"].InnerText;
+                string path = assetNode.Attributes["path"].InnerText;
 				// Lets one list entry resolve to a different file per locale.
 				path = path.Replace("${locale}", GameStateManager.Instance.LocaleString);
-                string type = asset2.Attributes["type"].InnerText;
+                string type = assetNode.Attributes["type"].InnerText;
 
 				// Any type other than "XML" is treated as an image.
 				AssetType assetType = AssetType.Image;
