@@ -12,10 +12,10 @@ public class GameObjectAnimationUtil : MonoBehaviour {
 			animator.enabled = false;
 		}
 
-		Animation[] animation1s = root.GetComponentsInChildren<Animation>();
-		for (int i = 0, count = animation1s.Length; i < count; i++) {
-			Animation animation1 = animation1s[i];
-			animation1.enabled = false;
+		Animation[] animations = root.GetComponentsInChildren<Animation>();
+		for (int i = 0, count = animations.Length; i < count; i++) {
+			Animation animation = animations[i];
+			animation.enabled = false;
 		}
 
 		CodeScrollAnimation[] codeScrolls = root.GetComponentsInChildren<CodeScrollAnimation>();
@@ -43,10 +43,10 @@ public class GameObjectAnimationUtil : MonoBehaviour {
 			animator.enabled = true;
 		}
 
-		Animation[] animation1s = root.GetComponentsInChildren<Animation>();
-		for (int i = 0, count = animation1s.Length; i < count; i++) {
-			Animation animation1 = animation1s[i];
-			animation1.enabled = true;
+		Animation[] animations = root.GetComponentsInChildren<Animation>();
+		for (int i = 0, count = animations.Length; i < count; i++) {
+			Animation animation = animations[i];
+			animation.enabled = true;
 		}
 
 		CodeScrollAnimation[] codeScrolls = root.GetComponentsInChildren<CodeScrollAnimation>();
