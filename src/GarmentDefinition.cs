@@ -75,25 +75,25 @@ public class GarmentDefinition
 			XmlElement element = (XmlElement) node;
 			Character.CharacterName characterName = (Character.CharacterName)System.Enum.Parse(typeof(Character.CharacterName), element.Attributes["name"].InnerText);
 			
-			XmlNodeList childNodes0 = element.ChildNodes;
-			int count0 = childNodes0.Count;
+			XmlNodeList chapterNodes = element.ChildNodes;
+			int numChapterNodes = chapterNodes.Count;
 			// Counts chapter elements only, so comments between them shift no chapter.
 			int chapterIndex = -1;
-			for (int index0 = 0; index0 < count0; ++index0)
+			for (int chapterNodeIndex = 0; chapterNodeIndex < numChapterNodes; ++chapterNodeIndex)
 			{
-				XmlNode childNode = childNodes0[index0];
-				if (childNode.NodeType != XmlNodeType.Element) continue;
+				XmlNode chapterNode = chapterNodes[chapterNodeIndex];
+				if (chapterNode.NodeType != XmlNodeType.Element) continue;
 				++chapterIndex;
 				
-				XmlNodeList childNodes1 = childNode.ChildNodes;
-				int count1 = childNodes1.Count;
-				for (int index1 = 0; index1 < count1; ++index1)
+				XmlNodeList garmentNodes = chapterNode.ChildNodes;
+				int numGarmentNodes = garmentNodes.Count;
+				for (int garmentNodeIndex = 0; garmentNodeIndex < numGarmentNodes; ++garmentNodeIndex)
 				{
-					XmlNode node1 = childNodes1[index1];
+					XmlNode garmentNode = garmentNodes[garmentNodeIndex];
 					
-					if (node1.NodeType != XmlNodeType.Element) continue;
+					if (garmentNode.NodeType != XmlNodeType.Element) continue;
 					
-					GarmentDefinition def = GetFromXmlNode(node1);
+					GarmentDefinition def = GetFromXmlNode(garmentNode);
 					// Where names repeat, the first definition is kept in the name lookup, but
 					// every occurrence is still added to its character's chapter list.
 					if (!s_garmetDefinitions.ContainsKey(def.Name))
