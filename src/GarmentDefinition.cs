@@ -131,8 +131,6 @@ public class GarmentDefinition
 		float imageXOffset = float.Parse(xmlNode.Attributes["xOffset"].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 		float imageYOffset = float.Parse(xmlNode.Attributes["yOffset"].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 		
-		GarmentDefinition definition = new GarmentDefinition(name, image, thumb, category, imageXOffset, imageYOffset);
-		
-		return definition;
+		return new GarmentDefinition(name, image, thumb, category, imageXOffset, imageYOffset);
 	}
 }
