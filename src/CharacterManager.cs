@@ -83,13 +83,13 @@ public class CharacterManager
         List<string> untriedList = new List<string>();
         int libraryCount = GarmentDefinition.GarmentDefinitions.Count;
 
-        foreach(KeyValuePair<string, GarmentDefinition> garments in GarmentDefinition.GarmentDefinitions)
+        foreach(KeyValuePair<string, GarmentDefinition> garment in GarmentDefinition.GarmentDefinitions)
         {
             // The result follows the enumeration order of GarmentDefinitions and is empty when
             // every garment has been tried.
-            if (!m_outfitsTried.Contains(garments.Key))
+            if (!m_outfitsTried.Contains(garment.Key))
             {
-                untriedList.Add(garments.Key);
+                untriedList.Add(garment.Key);
             }
         }
         return untriedList;
