@@ -174,10 +174,10 @@ public class AgeGatePanel : MonoBehaviour {
 	/// Callbacks are assigned after AddPanel, so they are already set by the time any button can be
 	/// pressed.
 	/// </summary>
-	public static AgeGatePanel Show(Action OnSuccess, Action OnFailure = null) {
+	public static AgeGatePanel Show(Action onSuccess, Action onFailure = null) {
 		AgeGatePanel panel = PanelManager.Instance.AddPanel("AgeGatePanel").GetComponent<AgeGatePanel>();
-		panel.m_onSuccess = OnSuccess;
-		panel.m_onFailure = OnFailure;
+		panel.m_onSuccess = onSuccess;
+		panel.m_onFailure = onFailure;
 		return panel;
 	}
 }
