@@ -53,7 +53,7 @@ public class CharacterPopup : UnityEngine.MonoBehaviour {
         rectTransform.anchorMin = new UnityEngine.Vector2((direction == 1 ? 1f : 0f), 0f);
         rectTransform.anchorMax = new UnityEngine.Vector2((direction == 1 ? 1f : 0f), 0f);
         rectTransform.pivot = new UnityEngine.Vector2(0.5f, 0.5f);
-        ((UnityEngine.Transform)rectTransform).localScale = UnityEngine.Vector3.one;
+        rectTransform.localScale = UnityEngine.Vector3.one;
         CharacterPopup popup = popupObject.AddComponent<CharacterPopup>();
         // Added here so the object carries an AudioSource.
         UnityEngine.AudioSource audioSource = popupObject.AddComponent<UnityEngine.AudioSource>();
@@ -76,7 +76,7 @@ public class CharacterPopup : UnityEngine.MonoBehaviour {
         // A running tween is stopped so it stops driving this popup once it is disabled.
         if (m_tween != null) {
             if (m_tween.isRunning()) {
-                ((Prime31.ZestKit.ITweenable)m_tween).stop(false);
+                m_tween.stop(false);
             }
             m_tween = null;
         }
