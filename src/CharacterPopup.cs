@@ -17,7 +17,7 @@ public class CharacterPopup : UnityEngine.MonoBehaviour {
     private bool m_isPaused;
     private UnityEngine.GameObject m_storyDialogueObject;
     private AudioTrack m_audioTrack;
-    private float m_waitTimeRemaining = 7f;
+    private float m_waitTimeRemaining = WaitTime;
     private string m_vo = string.Empty;
 
     public bool IsMovingOffScreen {
@@ -56,7 +56,7 @@ public class CharacterPopup : UnityEngine.MonoBehaviour {
         rectTransform.localScale = UnityEngine.Vector3.one;
         CharacterPopup popup = popupObject.AddComponent<CharacterPopup>();
         // Added here so the object carries an AudioSource.
-        UnityEngine.AudioSource audioSource = popupObject.AddComponent<UnityEngine.AudioSource>();
+        popupObject.AddComponent<UnityEngine.AudioSource>();
         popup.Initialize(characterName, stringID, vo, direction);
         return popup;
     }
