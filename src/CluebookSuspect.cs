@@ -69,7 +69,6 @@ public class CluebookSuspect
         int chapterIndex = hashtable.GetIntValue("revealedChapterIndex");
         int pageIndex = hashtable.GetIntValue("revealedPageIndex");
 
-        CluebookSuspect suspect = new CluebookSuspect(nameId, imageId, imageId2, chapterIndex, pageIndex);
-        return suspect;
+        return new CluebookSuspect(nameId, imageId, imageId2, chapterIndex, pageIndex);
     }
 }
