@@ -37,13 +37,13 @@ public class ActorExitAction : CutsceneAction
 
         // Uses the screen width, not the stage rect, so the exit distance can differ from the
         // entrance distance.
-        float stageWidth = Screen.width;
+        float screenWidth = Screen.width;
         // Ends 250 units past the edge; on a 1280 wide screen that is x = -890 or 890.
-        float startingPosX = (m_position == ActorEntranceAction.EntrancePosition.Left) ? -stageWidth / 2 - 250 : stageWidth / 2 + 250;
+        float exitPosX = (m_position == ActorEntranceAction.EntrancePosition.Left) ? -screenWidth / 2 - 250 : screenWidth / 2 + 250;
 
         // Keeps the current y and z so the actor leaves on a straight horizontal line.
         Vector3 targetPosition = actorTransform.localPosition;
-        targetPosition.x = startingPosX;
+        targetPosition.x = exitPosX;
 
         actorTransform
             .ZKlocalPositionTo(targetPosition, m_duration)
