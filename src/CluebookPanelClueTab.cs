@@ -121,13 +121,13 @@ public class CluebookPanelClueTab : MonoBehaviour {
 			clueImage.transform.localScale = Vector3.one;
 
 			//position layout
-			Transform pageTransform = null;
+			Transform clueTransform = null;
 
-			pageTransform = m_cluebookLayout.GetClueTransformFromLayoutPage(m_layoutIndex, clue.Id);
-			if(pageTransform != null) {
-				clueImage.transform.position = pageTransform.position;
-				clueImage.transform.localScale = pageTransform.localScale;
-				clueImage.transform.rotation = pageTransform.rotation;
+			clueTransform = m_cluebookLayout.GetClueTransformFromLayoutPage(m_layoutIndex, clue.Id);
+			if(clueTransform != null) {
+				clueImage.transform.position = clueTransform.position;
+				clueImage.transform.localScale = clueTransform.localScale;
+				clueImage.transform.rotation = clueTransform.rotation;
 
 				//text
 				Text clueText = m_cluebookLayout.GetClueTextFromLayoutPage(m_layoutIndex, clue.Id);
