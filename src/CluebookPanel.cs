@@ -67,8 +67,8 @@ public class CluebookPanel : AnimatedPopupPanel {
 		panel.m_onComplete = onComplete;
 		panel.SetActiveTab(panel.m_tabs[1]);
 
-		CluebookPanelClueTab tabObject = panel.m_tabs[1].TabObject.GetComponent<CluebookPanelClueTab>();
-		tabObject.GoToChapterIndexAndPageIndex(ChapterManager.Instance.SelectedChapterIndex, ChapterManager.Instance.SelectedPageIndex);
+		CluebookPanelClueTab clueTab = panel.m_tabs[1].TabObject.GetComponent<CluebookPanelClueTab>();
+		clueTab.GoToChapterIndexAndPageIndex(ChapterManager.Instance.SelectedChapterIndex, ChapterManager.Instance.SelectedPageIndex);
 
 		PanelManager.Instance.AddPanel(panelObj);
 	}
@@ -81,8 +81,8 @@ public class CluebookPanel : AnimatedPopupPanel {
 		panel.m_onComplete = onComplete;
 		panel.SetActiveTab(panel.m_tabs[0]);
 
-		CluebookPanelSuspectsTab tabObject = panel.m_tabs[0].TabObject.GetComponent<CluebookPanelSuspectsTab>();
-		tabObject.ShowNewSuspectAnimationForSuspect(ChapterManager.Instance.GetSuspectRevealedAtCurrentChapterAndPage());
+		CluebookPanelSuspectsTab suspectsTab = panel.m_tabs[0].TabObject.GetComponent<CluebookPanelSuspectsTab>();
+		suspectsTab.ShowNewSuspectAnimationForSuspect(ChapterManager.Instance.GetSuspectRevealedAtCurrentChapterAndPage());
 
 		PanelManager.Instance.AddPanel(panelObj);
 	}
