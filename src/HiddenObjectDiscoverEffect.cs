@@ -59,32 +59,32 @@ public class HiddenObjectDiscoverEffect : MonoBehaviour
 
 	public void PlayEffect()
 	{
-		var m_components = gameObject.GetComponentsInChildren<Image>();
-		foreach(var c in m_components)
+		var images = gameObject.GetComponentsInChildren<Image>();
+		foreach(var c in images)
 		{
 			// GetComponentsInChildren includes this object's own Image; skipping it keeps the root
 			// from being cloned into itself.
 			if(c.gameObject == gameObject) continue;
-			var m_tempObject = c.gameObject;
+			var imageObject = c.gameObject;
 			
-			GameObject m_tempClone = (GameObject) GameObject.Instantiate(m_tempObject, m_tempObject.transform.position, m_tempObject.transform.rotation);
-			m_tempClone.transform.SetParent(gameObject.transform);
-			m_tempClone.transform.localScale = m_tempObject.transform.localScale;
+			GameObject clone = (GameObject) GameObject.Instantiate(imageObject, imageObject.transform.position, imageObject.transform.rotation);
+			clone.transform.SetParent(gameObject.transform);
+			clone.transform.localScale = imageObject.transform.localScale;
 			
 			// The clone carries the ScaleAndFadeImage flourish while the original image runs the
 			// pulse below.
-			var s = m_tempClone.AddComponent<ScaleAndFadeImage>();
-			s.Play();
+			var scaleAndFade = clone.AddComponent<ScaleAndFadeImage>();
+			scaleAndFade.Play();
 			
-			var endScale = m_tempObject.transform.localScale;
+			var endScale = imageObject.transform.localScale;
 			
 			// restore the scale from before the clone was created
-			m_tempObject.transform.ZKlocalScaleTo(endScale, m_settleDuration).setFrom(new Vector3(m_holdScale, m_holdScale, m_holdScale)).setDelay(m_settleDelay).setEaseType(EaseType.QuadIn).start();
+			imageObject.transform.ZKlocalScaleTo(endScale, m_settleDuration).setFrom(new Vector3(m_holdScale, m_holdScale, m_holdScale)).setDelay(m_settleDelay).setEaseType(EaseType.QuadIn).start();
 			
 			// Both scale tweens start now: the pulse runs 0.5 to m_holdScale over m_pulseDuration,
 			// and the settle waits m_settleDelay before easing from m_holdScale back to the stored
 			// scale.
-			m_tempObject.transform.ZKlocalScaleTo(new Vector3(m_holdScale, m_holdScale, m_holdScale), m_pulseDuration)
+			imageObject.transform.ZKlocalScaleTo(new Vector3(m_holdScale, m_holdScale, m_holdScale), m_pulseDuration)
 				.setFrom(new Vector3(0.5f, 0.5f, 0.5f))
 				.setEaseType(EaseType.BackOut).
 				start();
@@ -93,7 +93,7 @@ public class HiddenObjectDiscoverEffect : MonoBehaviour
 			// also triggers OnDisable and the unsubscribe.
 			c.ZKalphaTo(0f, m_fadeDuration).setDelay(m_fadeDelay).setEaseType(EaseType.Linear).setCompletionHandler(tw => {gameObject.SetActive(false);}).start();
 			
-			m_tweeningObjects.Add(m_tempObject);
+			m_tweeningObjects.Add(imageObject);
 			m_tweeningImages.Add(c);
 		}
 	}
@@ -115,8 +115,8 @@ public class HiddenObjectDiscoverEffect : MonoBehaviour
 
 		for(int i = 0, count = m_tweeningObjects.Count; i < count; i++)
 		{
-			var obj = m_tweeningObjects[i];
-			ZestKit.instance.stopAllTweensWithTarget(obj, false);
+			var tweeningObject = m_tweeningObjects[i];
+			ZestKit.instance.stopAllTweensWithTarget(tweeningObject, false);
 		}
 	}
 }
