@@ -9,16 +9,16 @@ public class HiddenObjectLevelDefinition : MonoBehaviour
 	/// </summary>
 	public static void LoadDefinitions()
 	{
-		StringReader r = new StringReader((Resources.Load("xml/hidden_object_levels") as TextAsset).text);
+		StringReader reader = new StringReader((Resources.Load("xml/hidden_object_levels") as TextAsset).text);
 
-		Hashtable h;
+		Hashtable levels;
 		// MiniJSON yields Hashtable for objects, ArrayList for arrays and double for numbers,
 		// hence the casts below.
-		h  = (Hashtable) MiniJSON.jsonDecode(r.ReadToEnd());
+		levels  = (Hashtable) MiniJSON.jsonDecode(reader.ReadToEnd());
 
-		r.Close();
+		reader.Close();
 		
-		foreach(DictionaryEntry entry in h )
+		foreach(DictionaryEntry entry in levels )
 		{ 
 			Debug.Log ("Level: " + entry.Key);
 			
