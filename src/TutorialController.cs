@@ -86,10 +86,10 @@ public class TutorialController : MonoBehaviour
 	{
 		if (m_tutorialFinger != null)
 		{
-			TutorialFinger tut = m_tutorialFinger.GetComponent<TutorialFinger>();
+			TutorialFinger tutFinger = m_tutorialFinger.GetComponent<TutorialFinger>();
 			// Dismiss destroys the finger. Unity's null check then treats m_tutorialFinger as
 			// null.
-			tut.Dismiss();
+			tutFinger.Dismiss();
 		}
 
 		if (m_tutorialFingerRoot != null)
