@@ -17,7 +17,7 @@ public class KickableBall : KickableObject {
     private float m_maxAngularVelocity = 360f;
 
     private void Start() {
-        UnityEngine.RectTransform rectTransform = (UnityEngine.RectTransform)(object)((UnityEngine.Component)this).transform;
+        UnityEngine.RectTransform rectTransform = (UnityEngine.RectTransform)transform;
         rectTransform.Translate(m_placementOffset);
     }
 
@@ -26,15 +26,15 @@ public class KickableBall : KickableObject {
         if (m_lifetime > 0f) {
             m_lifetime -= UnityEngine.Time.deltaTime;
             if (m_lifetime <= 0f) {
-                UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)this).gameObject);
+                UnityEngine.Object.Destroy(gameObject);
             }
         }
     }
 
     public override void OnKick(bool kickToRight) {
         // Physics is added only on kick so the ball stays still on the board until then.
-        UnityEngine.Rigidbody2D body = ((UnityEngine.Component)this).gameObject.AddComponent<UnityEngine.Rigidbody2D>();
-        ((UnityEngine.Component)this).rigidbody2D.gravityScale = 1.25f;
+        UnityEngine.Rigidbody2D body = gameObject.AddComponent<UnityEngine.Rigidbody2D>();
+        rigidbody2D.gravityScale = 1.25f;
         float velocityX = UnityEngine.Random.Range(m_minKickVelocityX, m_maxKickVelocityX);
         float velocityY = UnityEngine.Random.Range(m_minKickVelocityY, m_maxKickVelocityY);
         UnityEngine.Vector2 velocity = new UnityEngine.Vector2(velocityX, velocityY);

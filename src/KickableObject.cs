@@ -3,6 +3,6 @@
 /// </summary>
 public class KickableObject : UnityEngine.MonoBehaviour {
     public virtual void OnKick(bool kickToRight) {
-        UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)this).gameObject);
+        UnityEngine.Object.Destroy(gameObject);
     }
 }

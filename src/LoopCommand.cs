@@ -71,13 +71,13 @@ public class LoopCommand : UnityEngine.MonoBehaviour {
     private void Awake() {
         m_loopCountButton.onClick.AddListener(new UnityEngine.Events.UnityAction(OnLoopCountButtonClicked));
         m_deleteButton.onClick.AddListener(new UnityEngine.Events.UnityAction(OnDeleteButtonClicked));
-        m_rectTransform = (UnityEngine.RectTransform)(object)this.transform;
+        m_rectTransform = (UnityEngine.RectTransform)this.transform;
         m_programmingPanel = UnityEngine.Object.FindObjectOfType<ProgrammingPanel>();
         m_canvas = UnityEngine.GameObject.Find("Canvas").GetComponent<UnityEngine.Canvas>();
-        m_buttonImages[0] = ((UnityEngine.Component)m_leftUIDragHandler).GetComponent<UnityEngine.UI.Image>();
-        m_buttonImages[1] = ((UnityEngine.Component)m_rightUIDragHandler).GetComponent<UnityEngine.UI.Image>();
-        ((UnityEngine.Component)m_leftUIDragHandler).gameObject.SetActive(false);
-        ((UnityEngine.Component)m_rightUIDragHandler).gameObject.SetActive(false);
+        m_buttonImages[0] = m_leftUIDragHandler.GetComponent<UnityEngine.UI.Image>();
+        m_buttonImages[1] = m_rightUIDragHandler.GetComponent<UnityEngine.UI.Image>();
+        m_leftUIDragHandler.gameObject.SetActive(false);
+        m_rightUIDragHandler.gameObject.SetActive(false);
     }
 
     private void OnEnable() {
