@@ -85,7 +85,7 @@ public class ActivatableElevator : DynamicCommandObject
 		// OnMovementComplete.
 		m_originalPuppyTransform = panel.PuppyTransform.parent;
 		panel.PuppyTransform.SetParent(transform);
-		panel.FocusCameraOnGridCell(new IntVector2(m_targetCellX, m_targetCellY), 3f, 1f, EaseType.CubicInOut);
+		panel.FocusCameraOnGridCell(new IntVector2(m_targetCellX, m_targetCellY), MovementDuration, MovementDelay, EaseType.CubicInOut);
 
 		// The puppy's grid position jumps to the target immediately while the visual move still
 		// runs.

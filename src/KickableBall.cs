@@ -44,6 +44,6 @@ public class KickableBall : KickableObject {
         body.velocity = velocity;
         body.angularVelocity = UnityEngine.Random.Range(m_minAngularVelocity, m_maxAngularVelocity);
         // The kicked ball is removed two seconds later.
-        m_lifetime = 2f;
+        m_lifetime = LifetimeOnKick;
     }
 }
