@@ -106,12 +106,12 @@ public class ActivatableElevator : DynamicCommandObject
 
 		// The old position is saved before GridPosition changes so the next activation sends the
 		// elevator back.
-		var oX = (int) GridPosition.x;
-		var oY = (int) GridPosition.y;
+		var oldX = (int) GridPosition.x;
+		var oldY = (int) GridPosition.y;
 
 		var target = new Vector2(m_targetCellX, m_targetCellY);
-		m_targetCellX = oX;
-		m_targetCellY = oY;
+		m_targetCellX = oldX;
+		m_targetCellY = oldY;
 
 		GridPosition = target;
 	}

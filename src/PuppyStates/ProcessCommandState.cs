@@ -443,10 +443,10 @@ namespace PuppyStates
 				    grid[Puppy.GridPosition.y, Puppy.GridPosition.x + Puppy.Direction].CellType == CellType.Kickable)
 				{
 					Cell cell = grid[Puppy.GridPosition.y, Puppy.GridPosition.x + Puppy.Direction];
-					GameObject gameObject = cell.CellGameObject;
+					GameObject kickedObject = cell.CellGameObject;
 					// The cell is marked Empty immediately, while the kick effect on the object
 					// runs 0.35 s later to match the animation.
-					m_programmingPanel.StartCoroutine(DelayedKick(gameObject));
+					m_programmingPanel.StartCoroutine(DelayedKick(kickedObject));
 					cell.CellType = CellType.Empty;
 					Puppy.Animator.SetTrigger("kick");
 				}
@@ -539,8 +539,8 @@ namespace PuppyStates
 					if (Puppy.GridPosition.x + Puppy.Direction >= 0 && Puppy.GridPosition.x + Puppy.Direction < grid.Length && grid[Puppy.GridPosition.y, Puppy.GridPosition.x + Puppy.Direction].CellType == CellType.Pushable)
 					{
 						Cell cell = grid[Puppy.GridPosition.y, Puppy.GridPosition.x + Puppy.Direction];
-						GameObject obj = cell.CellGameObject;
-						PushableObject pushableObject = obj.GetComponent<PushableObject>();
+						GameObject pushedObject = cell.CellGameObject;
+						PushableObject pushableObject = pushedObject.GetComponent<PushableObject>();
 						bool pushed = false;
 						if( pushableObject != null )
 						{
