@@ -140,7 +140,6 @@ public class AgeGatePanel : MonoBehaviour {
 
 	private IEnumerator PlaySuccess() {
 		int numFields = m_enteredNumbersText.Length;
-		int numNumbers = m_enteredNumbers.Length;
 
 		for(int i = 0; i < numFields; i++) {
 			SetTextColor(m_successTextColor);

@@ -87,7 +87,6 @@ public class AssetManager {
         var doc = new XmlDocument();
         doc.LoadXml(asset.text);
 
-        var root = doc.DocumentElement;
         var batches = doc.DocumentElement.ChildNodes;
         for (int i = 0; i < batches.Count; i++) {
             var batch = batches[i];

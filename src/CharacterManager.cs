@@ -81,7 +81,6 @@ public class CharacterManager
     public List<string> GetUntriedOutfits()
     {
         List<string> untriedList = new List<string>();
-        int libraryCount = GarmentDefinition.GarmentDefinitions.Count;
 
         foreach(KeyValuePair<string, GarmentDefinition> garment in GarmentDefinition.GarmentDefinitions)
         {

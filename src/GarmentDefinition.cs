@@ -61,7 +61,6 @@ public class GarmentDefinition
 		XmlDocument xmlDocument = new XmlDocument();
 		xmlDocument.LoadXml(xmlDefinitions.text);
 		
-		XmlElement root = xmlDocument.DocumentElement;
 		XmlNodeList childNodes = xmlDocument.DocumentElement.ChildNodes;
 		int count = childNodes.Count;
 		for (int index = 0; index < count; ++index)

@@ -474,8 +474,6 @@ public class HiddenObjectPanel : MonoBehaviour
                 hiddenObjScript.Initialize(slot.Item, filename, thumbnail);
             }
 
-            GameImage hiddenObjImage = hiddenObj.GetComponentInChildren<GameImage>();
-
 
             hiddenObjScript.PageIndex = slot.PageIndex;
             m_hiddenObjects.Add(hiddenObjScript);

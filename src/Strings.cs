@@ -4,14 +4,14 @@ using System.Xml;
 
 public class Strings : MonoBehaviour
 {
-	private static Dictionary<string, string> m_dictionary = new Dictionary<string, string>();
+	private static Dictionary<string, string> s_dictionary = new Dictionary<string, string>();
 
 	public static string Get(string key)
 	{
-		if (m_dictionary.ContainsKey(key))
+		if (s_dictionary.ContainsKey(key))
 		{
 			// The literal sequence backslash-n and the tag <br> both become real newlines.
-			return m_dictionary[key].Replace("\\n", "\n").Replace ("<br>", "\n");
+			return s_dictionary[key].Replace("\\n", "\n").Replace ("<br>", "\n");
 		}
 	
 		// A missing key gives an empty string, not an error.
@@ -40,14 +40,14 @@ public class Strings : MonoBehaviour
 			{
 				continue;
 			}
-			if (m_dictionary.ContainsKey(node.Name))
+			if (s_dictionary.ContainsKey(node.Name))
 			{
 				Debug.LogError("Attempted to add duplicate string: " + node.Name);
 				// Stops at the first duplicate. Earlier nodes stay added and later nodes in this
 				// file are dropped.
 				return;
 			}
-			m_dictionary.Add(node.Name, node.InnerText);
+			s_dictionary.Add(node.Name, node.InnerText);
 		}
 	}
 }
