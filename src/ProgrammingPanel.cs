@@ -549,12 +549,12 @@ public class ProgrammingPanel : MonoBehaviour
 
 	private void OnLoadBatchComplete(Hashtable levelHashtable)
 	{
-		ArrayList arrayList = (ArrayList)levelHashtable["backgrounds"];
+		ArrayList backgrounds = (ArrayList)levelHashtable["backgrounds"];
 		m_backgroundWidth = 0f;
-		Vector2 vector = Vector2.zero;
-		for (int i = 0; i < arrayList.Count; i++)
+		Vector2 backgroundPosition = Vector2.zero;
+		for (int i = 0; i < backgrounds.Count; i++)
 		{
-			string filename = (string)arrayList[i];
+			string filename = (string)backgrounds[i];
 			GameImage gameImage = GameImage.CreateImage(filename);
 			RectTransform rectTransform = gameImage.GetComponent<RectTransform>();
 			rectTransform.anchorMin = Vector2.zero;
@@ -563,25 +563,25 @@ public class ProgrammingPanel : MonoBehaviour
 			rectTransform.SetParent(m_scrollTransform);
 			rectTransform.localScale = Vector3.one;
 			rectTransform.localPosition = Vector3.zero;
-			rectTransform.anchoredPosition = vector;
+			rectTransform.anchoredPosition = backgroundPosition;
 			// Each background goes to the back of the draw order, behind the layers, objects and
 			// puppy added after it.
 			rectTransform.SetAsFirstSibling();
 			// Backgrounds are laid left to right from x 0. The total width sets the horizontal
 			// camera clamp, and the last image's height sets the vertical one.
-			vector.x += gameImage.Width;
+			backgroundPosition.x += gameImage.Width;
 			m_backgroundWidth += gameImage.Width;
 			m_backgroundHeight = gameImage.Height;
 		}
-		ArrayList arrayList2 = (ArrayList)levelHashtable["layers"];
-		for (int j = 0; j < arrayList2.Count; j++)
+		ArrayList layers = (ArrayList)levelHashtable["layers"];
+		for (int j = 0; j < layers.Count; j++)
 		{
 			// Layer objects are found later by name with GetLayerByName, so the names in "layers"
 			// must match the "layer" values in the data.
-			GameObject gameObject = new GameObject((string)arrayList2[j]);
-			gameObject.transform.SetParent(m_scrollTransform);
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
+			GameObject layerObject = new GameObject((string)layers[j]);
+			layerObject.transform.SetParent(m_scrollTransform);
+			layerObject.transform.localPosition = Vector3.zero;
+			layerObject.transform.localScale = Vector3.one;
 		}
 		// MiniJSON gives numbers as double, so each one is unboxed as double before it is cast
 		// down.
@@ -590,154 +590,154 @@ public class ProgrammingPanel : MonoBehaviour
 		m_gridStartWorldX = (float)(double)levelHashtable["gridStartWorldX"];
 		m_gridStartWorldY = (float)(double)levelHashtable["gridStartWorldY"];
 		IntVector2 puppyStartPos = new IntVector2((int)(double)levelHashtable["puppyStartCellX"], (int)(double)levelHashtable["puppyStartCellY"]);
-		ArrayList arrayList3 = (ArrayList)levelHashtable["gameObjects"];
-		for (int k = 0; k < arrayList3.Count; k++)
+		ArrayList gameObjectList = (ArrayList)levelHashtable["gameObjects"];
+		for (int k = 0; k < gameObjectList.Count; k++)
 		{
-			Hashtable hashtable = (Hashtable)arrayList3[k];
-			string filename2 = (string)hashtable["filename"];
-			float x = (float)(double)hashtable["x"];
-			float y = (float)(double)hashtable["y"];
-			string stringValue = hashtable.GetStringValue("layer", string.Empty);
-			InstantiateGameObject(filename2, x, y, stringValue);
+			Hashtable objectData = (Hashtable)gameObjectList[k];
+			string objectFilename = (string)objectData["filename"];
+			float x = (float)(double)objectData["x"];
+			float y = (float)(double)objectData["y"];
+			string objectLayer = objectData.GetStringValue("layer", string.Empty);
+			InstantiateGameObject(objectFilename, x, y, objectLayer);
 		}
-		ArrayList arrayList4 = (ArrayList)levelHashtable["images"];
-		for (int l = 0; l < arrayList4.Count; l++)
+		ArrayList imageList = (ArrayList)levelHashtable["images"];
+		for (int l = 0; l < imageList.Count; l++)
 		{
-			Hashtable hashtable2 = (Hashtable)arrayList4[l];
-			string filename3 = (string)hashtable2["filename"];
-			float x2 = (float)(double)hashtable2["x"];
-			float y2 = (float)(double)hashtable2["y"];
-			string stringValue2 = hashtable2.GetStringValue("layer", string.Empty);
-			GameImage gameImage2 = CreateGameImage(filename3, new Vector2(x2, y2), stringValue2);
-			CanvasGroup canvasGroup = gameImage2.gameObject.AddComponent<CanvasGroup>();
+			Hashtable imageData = (Hashtable)imageList[l];
+			string imageFilename = (string)imageData["filename"];
+			float imageX = (float)(double)imageData["x"];
+			float imageY = (float)(double)imageData["y"];
+			string imageLayer = imageData.GetStringValue("layer", string.Empty);
+			GameImage image = CreateGameImage(imageFilename, new Vector2(imageX, imageY), imageLayer);
+			CanvasGroup canvasGroup = image.gameObject.AddComponent<CanvasGroup>();
 			canvasGroup.blocksRaycasts = false;
 		}
-		ArrayList arrayList5 = (ArrayList)levelHashtable["cells"];
-		int count = arrayList5.Count;
-		List<Cell> list = new List<Cell>(count);
-		int num = 0;
-		int num2 = 0;
+		ArrayList cellDataList = (ArrayList)levelHashtable["cells"];
+		int count = cellDataList.Count;
+		List<Cell> cells = new List<Cell>(count);
+		int maxCellX = 0;
+		int maxCellY = 0;
 		for (int m = 0; m < count; m++)
 		{
-			Hashtable hashtable3 = (Hashtable)arrayList5[m];
-			CellType cellType = (CellType)Enum.Parse(typeof(CellType), (string)hashtable3["type"]);
-			IntVector2 intVector = new IntVector2((int)(double)hashtable3["x"], (int)(double)hashtable3["y"]);
-			Vector2 worldPositionFromGrid = GetWorldPositionFromGrid(intVector);
-			string stringValue3 = hashtable3.GetStringValue("layer", string.Empty);
+			Hashtable cellData = (Hashtable)cellDataList[m];
+			CellType cellType = (CellType)Enum.Parse(typeof(CellType), (string)cellData["type"]);
+			IntVector2 cellPosition = new IntVector2((int)(double)cellData["x"], (int)(double)cellData["y"]);
+			Vector2 worldPosition = GetWorldPositionFromGrid(cellPosition);
+			string cellLayer = cellData.GetStringValue("layer", string.Empty);
 			string tutorial = null;
-			if (hashtable3.Contains("tutorial"))
+			if (cellData.Contains("tutorial"))
 			{
-				tutorial = (string)hashtable3["tutorial"];
+				tutorial = (string)cellData["tutorial"];
 			}
 			bool hasGoal = false;
-			if (hashtable3.Contains("hasGoal"))
+			if (cellData.Contains("hasGoal"))
 			{
-				hasGoal = (bool)hashtable3["hasGoal"];
+				hasGoal = (bool)cellData["hasGoal"];
 			}
 			GameObject star = null;
-			if (hashtable3.Contains("hasStar") && (bool)hashtable3["hasStar"])
+			if (cellData.Contains("hasStar") && (bool)cellData["hasStar"])
 			{
 				// Stars are offset from the cell origin by -24 in x and +105 in y.
-				Vector3 position = worldPositionFromGrid;
+				Vector3 position = worldPosition;
 				position.x -= 24f;
 				position.y += 105f;
-				star = InstantiateGameObject("StarCollectible", position.x, position.y, stringValue3);
+				star = InstantiateGameObject("StarCollectible", position.x, position.y, cellLayer);
 			}
-			string stringValue4 = hashtable3.GetStringValue("layerSwitch", string.Empty);
+			string layerSwitch = cellData.GetStringValue("layerSwitch", string.Empty);
 			Hashtable metaData = null;
-			if (hashtable3.ContainsKey("metaData"))
+			if (cellData.ContainsKey("metaData"))
 			{
-				metaData = (Hashtable)hashtable3["metaData"];
+				metaData = (Hashtable)cellData["metaData"];
 			}
-			string stringValue5 = hashtable3.GetStringValue("gameObject", null);
-			GameObject gameObject2 = null;
-			if (stringValue5 != null)
+			string cellObjectName = cellData.GetStringValue("gameObject", null);
+			GameObject cellObject = null;
+			if (cellObjectName != null)
 			{
-				gameObject2 = InstantiateGameObject(stringValue5, worldPositionFromGrid.x, worldPositionFromGrid.y, stringValue3);
-				DynamicCommandObject component = gameObject2.GetComponent<DynamicCommandObject>();
-				if (component != null)
+				cellObject = InstantiateGameObject(cellObjectName, worldPosition.x, worldPosition.y, cellLayer);
+				DynamicCommandObject dynamicCommandObject = cellObject.GetComponent<DynamicCommandObject>();
+				if (dynamicCommandObject != null)
 				{
-					component.MetaData = metaData;
-					component.GridPosition = new Vector2(intVector.x, intVector.y);
+					dynamicCommandObject.MetaData = metaData;
+					dynamicCommandObject.GridPosition = new Vector2(cellPosition.x, cellPosition.y);
 				}
-				PushableObject component2 = gameObject2.GetComponent<PushableObject>();
-				if (component2 != null)
+				PushableObject pushableObject = cellObject.GetComponent<PushableObject>();
+				if (pushableObject != null)
 				{
-					component2.GridCoords = new Vector2(intVector.x, intVector.y);
+					pushableObject.GridCoords = new Vector2(cellPosition.x, cellPosition.y);
 				}
 			}
-			list.Add(new Cell(cellType, intVector, tutorial, hasGoal, star, stringValue4, gameObject2));
-			if (intVector.x > num)
+			cells.Add(new Cell(cellType, cellPosition, tutorial, hasGoal, star, layerSwitch, cellObject));
+			if (cellPosition.x > maxCellX)
 			{
-				num = intVector.x;
+				maxCellX = cellPosition.x;
 			}
-			if (intVector.y > num2)
+			if (cellPosition.y > maxCellY)
 			{
-				num2 = intVector.y;
+				maxCellY = cellPosition.y;
 			}
 		}
 		// The grid is indexed [y, x], with its size set by the largest coordinates found. Cells
 		// not in the data are filled in as Empty so every index holds a cell.
-		m_cellGrid = new Cell[num2 + 1, num + 1];
-		for (int n = 0; n < m_cellGrid.GetLength(0); n++)
+		m_cellGrid = new Cell[maxCellY + 1, maxCellX + 1];
+		for (int y = 0; y < m_cellGrid.GetLength(0); y++)
 		{
-			for (int num3 = 0; num3 < m_cellGrid.GetLength(1); num3++)
+			for (int x = 0; x < m_cellGrid.GetLength(1); x++)
 			{
-				m_cellGrid[n, num3] = new Cell(CellType.Empty, new IntVector2(num3, n), null, false, null, string.Empty, null);
+				m_cellGrid[y, x] = new Cell(CellType.Empty, new IntVector2(x, y), null, false, null, string.Empty, null);
 			}
 		}
-		IntVector2 startingPuppyFacingDirection = new IntVector2(-1, -1);
-		for (int num4 = 0; num4 < list.Count; num4++)
+		IntVector2 firstFocusCell = new IntVector2(-1, -1);
+		for (int i = 0; i < cells.Count; i++)
 		{
-			Cell cell = list[num4];
+			Cell cell = cells[i];
 			m_cellGrid[cell.Position.y, cell.Position.x] = cell;
 			if (cell.HasGoal)
 			{
-				Vector2 a = Vector2.zero;
-				float num5 = 1f;
+				Vector2 goalOffset = Vector2.zero;
+				float goalScale = 1f;
 				if (cell.CellType == CellType.Bark)
 				{
 					m_goalImage = GameImage.CreateImage("ppBark");
-					a.y = 90f;
-					num5 = 1f;
+					goalOffset.y = 90f;
+					goalScale = 1f;
 				}
 				else
 				{
 					m_goalImage = GameImage.CreateImage("ppGoal");
-					a.y = -39f;
+					goalOffset.y = -39f;
 				}
-				RectTransform component3 = m_goalImage.GetComponent<RectTransform>();
-				component3.anchorMin = Vector2.zero;
-				component3.anchorMax = Vector2.zero;
-				component3.pivot = new Vector2(0.5f, 0f);
-				component3.SetParent(m_scrollTransform);
-				component3.localScale = Vector3.one * num5;
-				component3.localPosition = Vector3.zero;
-				component3.anchoredPosition = GetWorldPositionFromGrid(cell.Position) + a;
+				RectTransform goalTransform = m_goalImage.GetComponent<RectTransform>();
+				goalTransform.anchorMin = Vector2.zero;
+				goalTransform.anchorMax = Vector2.zero;
+				goalTransform.pivot = new Vector2(0.5f, 0f);
+				goalTransform.SetParent(m_scrollTransform);
+				goalTransform.localScale = Vector3.one * goalScale;
+				goalTransform.localPosition = Vector3.zero;
+				goalTransform.anchoredPosition = GetWorldPositionFromGrid(cell.Position) + goalOffset;
 				// Chapter 0 and the tutorials put the goal in the Foreground layer, and other
 				// chapters put it in Background.
 				if (ChapterManager.Instance.SelectedChapterIndex == 0 || TutorialLevel != -1)
 				{
-					AddTransformToLayer(component3, "Foreground");
+					AddTransformToLayer(goalTransform, "Foreground");
 				}
 				else
 				{
-					AddTransformToLayer(component3, "Background");
+					AddTransformToLayer(goalTransform, "Background");
 				}
-				startingPuppyFacingDirection = cell.Position;
+				firstFocusCell = cell.Position;
 			}
 		}
 		// With no goal cell, the camera first focuses on the highest x and y found in the grid.
-		if (startingPuppyFacingDirection.x == -1)
+		if (firstFocusCell.x == -1)
 		{
-			startingPuppyFacingDirection.x = num;
-			startingPuppyFacingDirection.y = num2;
+			firstFocusCell.x = maxCellX;
+			firstFocusCell.y = maxCellY;
 		}
 		m_commandButtons = new List<CommandButton>();
-		ArrayList arrayList6 = (ArrayList)levelHashtable["validCommands"];
-		for (int num6 = 0; num6 < arrayList6.Count; num6++)
+		ArrayList validCommands = (ArrayList)levelHashtable["validCommands"];
+		for (int i = 0; i < validCommands.Count; i++)
 		{
-			Command command = (Command)Enum.Parse(typeof(Command), (string)arrayList6[num6]);
+			Command command = (Command)Enum.Parse(typeof(Command), (string)validCommands[i]);
 			CommandButton commandButton = CommandButton.CreateButton(command);
 			commandButton.transform.SetParent(m_commandBarTransform, false);
 			m_commandButtons.Add(commandButton);
@@ -745,15 +745,15 @@ public class ProgrammingPanel : MonoBehaviour
 		m_commandsToIntroduce = new List<Command>();
 		if (levelHashtable.ContainsKey("commandsToIntroduce"))
 		{
-			ArrayList arrayList7 = (ArrayList)levelHashtable["commandsToIntroduce"];
-			for (int num7 = 0; num7 < arrayList7.Count; num7++)
+			ArrayList commandsToIntroduce = (ArrayList)levelHashtable["commandsToIntroduce"];
+			for (int i = 0; i < commandsToIntroduce.Count; i++)
 			{
-				Command item = (Command)Enum.Parse(typeof(Command), (string)arrayList7[num7]);
-				m_commandsToIntroduce.Add(item);
+				Command command = (Command)Enum.Parse(typeof(Command), (string)commandsToIntroduce[i]);
+				m_commandsToIntroduce.Add(command);
 			}
 		}
-		bool boolValue = levelHashtable.GetBoolValue("allowLooping", true);
-		m_loopButton.gameObject.SetActive(boolValue);
+		bool allowLooping = levelHashtable.GetBoolValue("allowLooping", true);
+		m_loopButton.gameObject.SetActive(allowLooping);
 		LayoutRebuilder.MarkLayoutForRebuild(m_commandBarTransform as RectTransform);
 		CommandButton.BeginDragEvent += OnBeginCommandButtonDrag;
 		CommandButton.EndDragEvent += OnEndCommandButtonDrag;
@@ -761,12 +761,12 @@ public class ProgrammingPanel : MonoBehaviour
 		CommandButton.ClickedEvent += OnCommandClicked;
 		CommandSlot.CommandDragEnterEvent += OnCommandDragEnter;
 		CommandSlot.CommandSetEvent += OnSlotCommandSet;
-		GameObject asset = (GameObject)Resources.Load("Puppy");
-		GameObject gameObject3 = (GameObject)UnityEngine.Object.Instantiate(asset);
-		m_puppy = gameObject3.GetComponent<Puppy>();
+		GameObject puppyPrefab = (GameObject)Resources.Load("Puppy");
+		GameObject puppyObject = (GameObject)UnityEngine.Object.Instantiate(puppyPrefab);
+		m_puppy = puppyObject.GetComponent<Puppy>();
 		Puppy.GridPosition = puppyStartPos;
 		Puppy.Animator.SetBool("isInGameplay", false);
-		m_puppyTransform = gameObject3.GetComponent<RectTransform>();
+		m_puppyTransform = puppyObject.GetComponent<RectTransform>();
 		m_puppyTransform.SetParent(m_scrollTransform);
 		m_puppyTransform.localScale = Vector3.one;
 		m_puppyTransform.localPosition = Vector3.zero;
@@ -777,9 +777,9 @@ public class ProgrammingPanel : MonoBehaviour
 		m_currentCommandOverlay.SetAsFirstSibling();
 		// The camera starts on the goal at once. After 2 seconds StartInitialCameraMove pans to
 		// the puppy, with input blocked through IsExecuting until then.
-		FocusCameraOnGridCell(startingPuppyFacingDirection, 0f);
-		var original = Resources.Load("AnimatedFinger") as GameObject;
-		m_finger = ((GameObject)UnityEngine.Object.Instantiate(original)).GetComponent<RectTransform>();
+		FocusCameraOnGridCell(firstFocusCell, 0f);
+		var fingerPrefab = Resources.Load("AnimatedFinger") as GameObject;
+		m_finger = ((GameObject)UnityEngine.Object.Instantiate(fingerPrefab)).GetComponent<RectTransform>();
 		m_finger.SetParent(base.transform);
 		m_finger.localPosition = Vector3.zero;
 		m_finger.localScale = Vector3.one;
@@ -792,8 +792,8 @@ public class ProgrammingPanel : MonoBehaviour
 		GARVETEC.InputManager.OnTapDetected += HandleOnTapDetected;
 		Debug.Log("go");
 		PanelManager.Instance.RemovePanel("LoadingPanel");
-		string stringValue6 = levelHashtable.GetStringValue("state", null);
-		switch (stringValue6)
+		string stateName = levelHashtable.GetStringValue("state", null);
+		switch (stateName)
 		{
 		case "Ch3ProgrammingState":
 			m_programmingState = new Ch3ProgrammingState(this);
