@@ -478,16 +478,16 @@ public class ProgrammingPanel : MonoBehaviour
 		m_loopPrefab = (GameObject)Resources.Load("LoopCommand");
 		UnityEngine.Object.Destroy(m_emptyCommand.gameObject);
 		int childCount = m_programBarSlots.childCount;
-		RectTransform[] array = new RectTransform[childCount];
+		RectTransform[] slotTransforms = new RectTransform[childCount];
 		for (int i = 0; i < childCount; i++)
 		{
-			array[i] = (RectTransform)m_programBarSlots.GetChild(i);
+			slotTransforms[i] = (RectTransform)m_programBarSlots.GetChild(i);
 			m_emptyCommands[i] = new GameObject("EmptyCommand" + i).AddComponent<RectTransform>();
 			m_emptyCommands[i].parent = m_programBarGrid.transform;
 		}
 		// Loops place themselves using these slot transforms, which are shared statically by every
 		// LoopCommand.
-		LoopCommand.SlotRectTransforms = array;
+		LoopCommand.SlotRectTransforms = slotTransforms;
 	}
 
 	private void OnEnable()
@@ -814,14 +814,14 @@ public class ProgrammingPanel : MonoBehaviour
 	public GameImage CreateGameImage(string filename, Vector2 position, string layerName)
 	{
 		GameImage gameImage = GameImage.CreateImage(filename);
-		RectTransform component = gameImage.GetComponent<RectTransform>();
-		component.anchorMin = Vector2.zero;
-		component.anchorMax = Vector2.zero;
-		component.pivot = new Vector2(0f, 0f);
-		AddTransformToLayer(component, layerName);
-		component.localScale = Vector3.one;
-		component.localPosition = Vector3.zero;
-		component.anchoredPosition = position;
+		RectTransform rectTransform = gameImage.GetComponent<RectTransform>();
+		rectTransform.anchorMin = Vector2.zero;
+		rectTransform.anchorMax = Vector2.zero;
+		rectTransform.pivot = new Vector2(0f, 0f);
+		AddTransformToLayer(rectTransform, layerName);
+		rectTransform.localScale = Vector3.one;
+		rectTransform.localPosition = Vector3.zero;
+		rectTransform.anchoredPosition = position;
 		return gameImage;
 	}
 
@@ -832,10 +832,10 @@ public class ProgrammingPanel : MonoBehaviour
 
 	public void AddTransformToLayer(Transform transform, string layerName)
 	{
-		Transform layerByName = GetLayerByName(layerName);
-		if (layerByName != null)
+		Transform layer = GetLayerByName(layerName);
+		if (layer != null)
 		{
-			transform.SetParent(layerByName);
+			transform.SetParent(layer);
 		}
 		else
 		{
@@ -856,20 +856,20 @@ public class ProgrammingPanel : MonoBehaviour
 
 	public GameObject InstantiateGameObject(string filename, float x, float y, string layerName)
 	{
-		GameObject exists = (GameObject)Resources.Load("game_objects/" + filename);
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(exists);
-		RectTransform component = gameObject.GetComponent<RectTransform>();
-		if (component != null)
+		GameObject prefab = (GameObject)Resources.Load("game_objects/" + filename);
+		GameObject instance = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		RectTransform rectTransform = instance.GetComponent<RectTransform>();
+		if (rectTransform != null)
 		{
-			AddTransformToLayer(component, layerName);
-			component.localScale = Vector3.one;
-			component.anchoredPosition3D = new Vector3(x, y, 0f);
+			AddTransformToLayer(rectTransform, layerName);
+			rectTransform.localScale = Vector3.one;
+			rectTransform.anchoredPosition3D = new Vector3(x, y, 0f);
 		}
 		else if (layerName != null && layerName != string.Empty)
 		{
 			Debug.LogError("GameObject " + filename + " does not have a RectTransform and could not be parented properly!");
 		}
-		return gameObject;
+		return instance;
 	}
 
 	public void OnPuppyClicked()
@@ -887,10 +887,10 @@ public class ProgrammingPanel : MonoBehaviour
 
 	private void HandleOnTapDetected(Vector3 position)
 	{
-		Vector3 vector = Camera.allCameras[0].ScreenToViewportPoint(position);
+		Vector3 viewportPosition = Camera.allCameras[0].ScreenToViewportPoint(position);
 		// Camera panning is allowed only for touches above the lowest 28% of the viewport, so
 		// drags that begin in the footer do not scroll the level.
-		m_allowPlayerDragging = (vector.y > 0.28f);
+		m_allowPlayerDragging = (viewportPosition.y > 0.28f);
 	}
 
 	private void HandleOnDrag(Vector3 dragDelta)
@@ -955,35 +955,35 @@ public class ProgrammingPanel : MonoBehaviour
 				CommandButton commandButton = m_commandButtons[i];
 				if (!(commandButton == null))
 				{
-					CanvasGroup component = commandButton.GetComponent<CanvasGroup>();
+					CanvasGroup canvasGroup = commandButton.GetComponent<CanvasGroup>();
 					if (CommandsAllowed == null || CommandsAllowed.Contains(commandButton.Command))
 					{
-						component.interactable = true;
-						component.blocksRaycasts = true;
+						canvasGroup.interactable = true;
+						canvasGroup.blocksRaycasts = true;
 					}
 					else
 					{
-						component.interactable = false;
-						component.blocksRaycasts = false;
+						canvasGroup.interactable = false;
+						canvasGroup.blocksRaycasts = false;
 					}
 				}
 			}
 			count = m_commandList.Count;
 			for (int j = 0; j < count; j++)
 			{
-				CommandButton commandButton2 = m_commandList[j];
-				if (!(commandButton2 == null))
+				CommandButton commandButton = m_commandList[j];
+				if (!(commandButton == null))
 				{
-					CanvasGroup component2 = commandButton2.GetComponent<CanvasGroup>();
+					CanvasGroup canvasGroup = commandButton.GetComponent<CanvasGroup>();
 					if (ProgramModificationAllowed)
 					{
-						component2.interactable = true;
-						component2.blocksRaycasts = true;
+						canvasGroup.interactable = true;
+						canvasGroup.blocksRaycasts = true;
 					}
 					else
 					{
-						component2.interactable = false;
-						component2.blocksRaycasts = false;
+						canvasGroup.interactable = false;
+						canvasGroup.blocksRaycasts = false;
 					}
 				}
 			}
@@ -1001,11 +1001,11 @@ public class ProgrammingPanel : MonoBehaviour
 	private void StartTutorial()
 	{
 		m_currentTutorialCommand = 0;
-		int num = ChapterManager.Instance.SelectedChapterIndex + 1;
-		int num2 = ChapterManager.Instance.SelectedPageIndex + 1;
+		int chapterNumber = ChapterManager.Instance.SelectedChapterIndex + 1;
+		int pageNumber = ChapterManager.Instance.SelectedPageIndex + 1;
 		// Chapter 1, page 6 of the normal levels uses the separate ProgrammingTutorial. Every
 		// other level introduces its commands one by one, starting with no commands allowed.
-		if (TutorialLevel < 0 && num == 1 && num2 == 6)
+		if (TutorialLevel < 0 && chapterNumber == 1 && pageNumber == 6)
 		{
 			ProgrammingTutorial.Instance.StartTutorial();
 		}
@@ -1136,8 +1136,8 @@ public class ProgrammingPanel : MonoBehaviour
 
 	public CommandTutorialData GetCommandTutorialData(Command command)
 	{
-		int num = m_commandTutorialData.Length;
-		for (int i = 0; i < num; i++)
+		int count = m_commandTutorialData.Length;
+		for (int i = 0; i < count; i++)
 		{
 			CommandTutorialData commandTutorialData = m_commandTutorialData[i];
 			if (commandTutorialData.Command == command)
@@ -1281,11 +1281,11 @@ public class ProgrammingPanel : MonoBehaviour
 		}
 		// Null placeholders have no object, so only real buttons are destroyed. Loop objects are
 		// destroyed separately below.
-		for (int num = m_commandList.Count - 1; num >= 0; num--)
+		for (int i = m_commandList.Count - 1; i >= 0; i--)
 		{
-			if (m_commandList[num] != null)
+			if (m_commandList[i] != null)
 			{
-				UnityEngine.Object.Destroy(m_commandList[num].gameObject);
+				UnityEngine.Object.Destroy(m_commandList[i].gameObject);
 			}
 		}
 		m_commandList.Clear();
@@ -1349,16 +1349,16 @@ public class ProgrammingPanel : MonoBehaviour
 			// The grid layout is switched off while dragging so it does not snap the dragged
 			// button into a cell. UpdateListDisplay turns it back on.
 			m_programBarGrid.enabled = false;
-			CommandButton commandButton2 = CommandButton.CreateButton(commandButton.Command);
+			CommandButton copy = CommandButton.CreateButton(commandButton.Command);
 			m_commandButtons.Remove(commandButton);
-			m_commandButtons.Add(commandButton2);
-			commandButton2.transform.SetParent(m_commandBarTransform, false);
-			commandButton2.transform.localPosition = commandButton.transform.localPosition;
-			commandButton2.transform.SetSiblingIndex(commandButton.transform.GetSiblingIndex());
-			CanvasGroup component = commandButton.GetComponent<CanvasGroup>();
-			CanvasGroup component2 = commandButton2.GetComponent<CanvasGroup>();
-			component2.blocksRaycasts = component.blocksRaycasts;
-			component2.interactable = component.interactable;
+			m_commandButtons.Add(copy);
+			copy.transform.SetParent(m_commandBarTransform, false);
+			copy.transform.localPosition = commandButton.transform.localPosition;
+			copy.transform.SetSiblingIndex(commandButton.transform.GetSiblingIndex());
+			CanvasGroup canvasGroup = commandButton.GetComponent<CanvasGroup>();
+			CanvasGroup copyCanvasGroup = copy.GetComponent<CanvasGroup>();
+			copyCanvasGroup.blocksRaycasts = canvasGroup.blocksRaycasts;
+			copyCanvasGroup.interactable = canvasGroup.interactable;
 			commandButton.transform.SetParent(m_programBarGrid.transform, true);
 			commandButton.transform.SetAsLastSibling();
 			m_draggedButton = commandButton;
@@ -1403,20 +1403,20 @@ public class ProgrammingPanel : MonoBehaviour
 
 	private void OnCommandDraggedOff(CommandButton commandButton)
 	{
-		int num = m_commandList.IndexOf(commandButton);
-		if (num > -1)
+		int index = m_commandList.IndexOf(commandButton);
+		if (index > -1)
 		{
-			m_commandList.RemoveAt(num);
+			m_commandList.RemoveAt(index);
 			for (int i = 0; i < m_loopCommands.Count; i++)
 			{
 				int commandCount = m_loopCommands[i].CommandCount;
-				m_loopCommands[i].RemoveCommandAtIndex(num);
+				m_loopCommands[i].RemoveCommandAtIndex(index);
 				// If the removed command was the only one inside a loop, the loop becomes empty
 				// and needs its null placeholder back at the same index, so the slot count stays
 				// unchanged. Only the first loop that becomes empty this way is handled.
 				if (commandCount == 1 && m_loopCommands[i].CommandCount == 0)
 				{
-					m_commandList.Insert(num, null);
+					m_commandList.Insert(index, null);
 					break;
 				}
 			}
@@ -1437,10 +1437,10 @@ public class ProgrammingPanel : MonoBehaviour
 		// Awake.
 		if (m_commandList.Count < 8)
 		{
-			CommandButton commandButton2 = CommandButton.CreateButton(commandButton.Command);
-			commandButton2.transform.SetParent(m_commandBarTransform, false);
-			commandButton2.transform.localPosition = commandButton.transform.localPosition;
-			commandButton2.transform.SetSiblingIndex(commandButton.transform.GetSiblingIndex());
+			CommandButton copy = CommandButton.CreateButton(commandButton.Command);
+			copy.transform.SetParent(m_commandBarTransform, false);
+			copy.transform.localPosition = commandButton.transform.localPosition;
+			copy.transform.SetSiblingIndex(commandButton.transform.GetSiblingIndex());
 			// The clicked bar button moves into the program, and the copy made here takes its
 			// place in the bar.
 			commandButton.transform.SetParent(m_programBarGrid.transform, true);
@@ -1454,7 +1454,7 @@ public class ProgrammingPanel : MonoBehaviour
 			commandButton.IsInCommandBar = false;
 			commandButton.IsInSlot = true;
 			m_commandButtons.Remove(commandButton);
-			m_commandButtons.Add(commandButton2);
+			m_commandButtons.Add(copy);
 			CollapseList();
 			UpdateListDisplay();
 			AudioManager.Instance.PlaySfx("ui_click_1", 1f);
@@ -1464,35 +1464,35 @@ public class ProgrammingPanel : MonoBehaviour
 	public void OnSlotCommandSet(int dropIndex, CommandButton commandButton)
 	{
 		m_draggingCommand = false;
-		int num = m_commandList.IndexOf(commandButton);
+		int oldIndex = m_commandList.IndexOf(commandButton);
 		LoopCommand loopCommandAtIndex;
-		if (num > -1)
+		if (oldIndex > -1)
 		{
-			if (num == dropIndex)
+			if (oldIndex == dropIndex)
 			{
 				UpdateListDisplay();
 				return;
 			}
-			m_commandList.RemoveAt(num);
-			bool flag = false;
+			m_commandList.RemoveAt(oldIndex);
+			bool placeholderRestored = false;
 			for (int i = 0; i < m_loopCommands.Count; i++)
 			{
 				loopCommandAtIndex = m_loopCommands[i];
 				int commandCount = m_loopCommands[i].CommandCount;
-				m_loopCommands[i].RemoveCommandAtIndex(num);
+				m_loopCommands[i].RemoveCommandAtIndex(oldIndex);
 				// This is the same empty-loop rule as in OnCommandDraggedOff. When a placeholder
 				// is put back, the list length is unchanged, so the drop index must not be
 				// shifted.
 				if (commandCount == 1 && m_loopCommands[i].CommandCount == 0)
 				{
-					flag = true;
-					m_commandList.Insert(num, null);
+					placeholderRestored = true;
+					m_commandList.Insert(oldIndex, null);
 					break;
 				}
 			}
 			// Removing an earlier entry moves later entries down by one, so a drop after the old
 			// position lands one index lower. For example, moving from 1 to 4 inserts at 3.
-			if (!flag && num < dropIndex)
+			if (!placeholderRestored && oldIndex < dropIndex)
 			{
 				dropIndex--;
 			}
@@ -1519,7 +1519,7 @@ public class ProgrammingPanel : MonoBehaviour
 		else
 		{
 			m_commandList.Insert(dropIndex, commandButton);
-			bool flag2 = false;
+			bool placeholderSwapped = false;
 			for (int j = 0; j < m_loopCommands.Count; j++)
 			{
 				loopCommandAtIndex = m_loopCommands[j];
@@ -1528,11 +1528,11 @@ public class ProgrammingPanel : MonoBehaviour
 				// have their indices shifted for the insert until such a swap has happened.
 				if (m_loopCommands[j].StartIndex == dropIndex && m_loopCommands[j].CommandCount == 0)
 				{
-					flag2 = true;
+					placeholderSwapped = true;
 					m_commandList.RemoveAt(dropIndex + 1);
 					m_loopCommands[j].InsertCommandAtIndex(dropIndex);
 				}
-				else if (!flag2)
+				else if (!placeholderSwapped)
 				{
 					m_loopCommands[j].InsertCommandAtIndex(dropIndex);
 				}
@@ -1631,8 +1631,8 @@ public class ProgrammingPanel : MonoBehaviour
 			// An empty loop still owns its start slot (a null placeholder in the command list), so
 			// its range is that one index; otherwise it runs from StartIndex to StartIndex +
 			// CommandCount - 1. For example, StartIndex 2 with 3 commands covers indices 2 to 4.
-			int num = (loopCommand.CommandCount == 0) ? loopCommand.StartIndex : (loopCommand.StartIndex + loopCommand.CommandCount - 1);
-			if (index >= loopCommand.StartIndex && index <= num)
+			int lastIndex = (loopCommand.CommandCount == 0) ? loopCommand.StartIndex : (loopCommand.StartIndex + loopCommand.CommandCount - 1);
+			if (index >= loopCommand.StartIndex && index <= lastIndex)
 			{
 				return loopCommand;
 			}
@@ -1784,20 +1784,20 @@ public class ProgrammingPanel : MonoBehaviour
 		// The scaled background may move left until its right edge meets the view edge, and never
 		// right of 0. For example, 2000 wide at scale 1.25 in a 1024-wide view clamps x to the
 		// range -1476 to 0.
-		float num = 0f - (m_backgroundWidth * localScale.x - ScrollRectWidth);
+		float minX = 0f - (m_backgroundWidth * localScale.x - ScrollRectWidth);
 		// 614.4 is ScrollRectHeight. The upper y limit of 15 is CameraClampVerticalPadding.
-		float num2 = 0f - (m_backgroundHeight * localScale.y - 614.4f);
-		if (newPosition.x < num)
+		float minY = 0f - (m_backgroundHeight * localScale.y - 614.4f);
+		if (newPosition.x < minX)
 		{
-			newPosition.x = num;
+			newPosition.x = minX;
 		}
 		else if (newPosition.x > 0f)
 		{
 			newPosition.x = 0f;
 		}
-		if (newPosition.y < num2)
+		if (newPosition.y < minY)
 		{
-			newPosition.y = num2;
+			newPosition.y = minY;
 		}
 		else if (newPosition.y > 15f)
 		{
@@ -1850,9 +1850,9 @@ public class ProgrammingPanel : MonoBehaviour
 		if (m_commandList.Count < 8)
 		{
 			m_loopImage.sprite = m_loopOnSprite;
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_loopPrefab);
-			gameObject.transform.SetParent(m_footerCanvasGroup.transform);
-			m_loopCommands.Add(gameObject.GetComponent<LoopCommand>());
+			GameObject loopObject = (GameObject)UnityEngine.Object.Instantiate(m_loopPrefab);
+			loopObject.transform.SetParent(m_footerCanvasGroup.transform);
+			m_loopCommands.Add(loopObject.GetComponent<LoopCommand>());
 			// Each loop takes one slot as a null placeholder until a command is dropped into it,
 			// so loops count against the 8-slot limit.
 			m_commandList.Add(null);
