@@ -51,7 +51,7 @@ public class Ch4ProgrammingState : ProgrammingState
 		// Only columns 6 to 13 are keys; e.g. column 9 gives keyIndex 3.
 		if(cell.Position.x >= 0 + 6 && cell.Position.x <= 7 + 6)
 		{
-			var keyIndex = (int) cell.Position.x - 6;
+			var keyIndex = cell.Position.x - 6;
 
 			// The 0.85 s delay presumably lets the activate animation play first; the method
 			// returns true right away.

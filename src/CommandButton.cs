@@ -77,17 +77,17 @@ public class CommandButton : UnityEngine.MonoBehaviour, UnityEngine.EventSystems
         UnityEngine.Vector2 localPoint;
         // Converts the mouse into canvas space and back so the tile follows the pointer under the
         // canvas camera.
-        UnityEngine.RectTransformUtility.ScreenPointToLocalPointInRectangle((object)((UnityEngine.Component)m_canvas).transform as UnityEngine.RectTransform, (UnityEngine.Vector2)UnityEngine.Input.mousePosition, m_canvas.worldCamera, out localPoint);
-        ((UnityEngine.Component)this).transform.position = ((UnityEngine.Component)m_canvas).transform.TransformPoint((UnityEngine.Vector3)localPoint);
+        UnityEngine.RectTransformUtility.ScreenPointToLocalPointInRectangle(m_canvas.transform as UnityEngine.RectTransform, (UnityEngine.Vector2)UnityEngine.Input.mousePosition, m_canvas.worldCamera, out localPoint);
+        transform.position = m_canvas.transform.TransformPoint((UnityEngine.Vector3)localPoint);
     }
 
     void UnityEngine.EventSystems.IEndDragHandler.OnEndDrag(UnityEngine.EventSystems.PointerEventData eventData) {
-        UnityEngine.Debug.Log((object)"CommandButton.OnEndDrag");
+        UnityEngine.Debug.Log("CommandButton.OnEndDrag");
         // Called without a null check, so a listener must be attached before any drag ends.
         EndDragEvent(this);
         // Still set only when no slot took the drop, since CommandSlot.OnDrop clears it first;
         // listeners then treat the tile as dragged off.
-        if ((UnityEngine.Object)s_buttonBeingDragged != (UnityEngine.Object)null) {
+        if (s_buttonBeingDragged != null) {
             DraggedOffEvent(s_buttonBeingDragged);
         }
         s_buttonBeingDragged = null;

@@ -17,7 +17,7 @@ public class CommandSlot : UnityEngine.MonoBehaviour, UnityEngine.EventSystems.I
     /// slots raise it too.
     /// </summary>
     void UnityEngine.EventSystems.IPointerEnterHandler.OnPointerEnter(UnityEngine.EventSystems.PointerEventData eventData) {
-        if ((UnityEngine.Object)CommandButton.ButtonBeingDragged != (UnityEngine.Object)null) {
+        if (CommandButton.ButtonBeingDragged != null) {
             if (!CommandButton.ButtonBeingDragged.IsInSlot && CommandDragEnterEvent != null) {
                 CommandDragEnterEvent(m_index, CommandButton.ButtonBeingDragged);
             }
@@ -26,10 +26,10 @@ public class CommandSlot : UnityEngine.MonoBehaviour, UnityEngine.EventSystems.I
     }
 
     void UnityEngine.EventSystems.IDropHandler.OnDrop(UnityEngine.EventSystems.PointerEventData eventData) {
-        if ((UnityEngine.Object)CommandButton.ButtonBeingDragged == (UnityEngine.Object)null) {
+        if (CommandButton.ButtonBeingDragged == null) {
             return;
         }
-        UnityEngine.Debug.Log((object)("CommandSlot.OnDrop " + eventData));
+        UnityEngine.Debug.Log("CommandSlot.OnDrop " + eventData);
         if (CommandSetEvent != null) {
             CommandSetEvent(m_index, CommandButton.ButtonBeingDragged);
         }

@@ -1713,14 +1713,14 @@ public class ProgrammingPanel : MonoBehaviour
 	public IEnumerator SetActiveCommand(CommandButton commandButton)
 	{
 		m_currentCommandHighlight.SetDefault();
-		((Transform)m_currentCommandOverlay).position = commandButton.RectTransform.position;
-		((Transform)m_currentCommandOverlay).SetAsLastSibling();
+		m_currentCommandOverlay.position = commandButton.RectTransform.position;
+		m_currentCommandOverlay.SetAsLastSibling();
 		yield return new WaitForSeconds(0.1f);
 	}
 
 	public void HideCommandHighlight()
 	{
-		((Transform)m_currentCommandOverlay).SetAsFirstSibling();
+		m_currentCommandOverlay.SetAsFirstSibling();
 	}
 
 	public void TriggerSuccess()
@@ -1816,7 +1816,7 @@ public class ProgrammingPanel : MonoBehaviour
 		// This centres the cell horizontally in the view, scaled by the scroll scale. Vertically
 		// it only uses the cell row, offset down by the row height.
 		float x = -(m_gridStartWorldX + (float)gridCell.x * m_gridCellWidth) * m_scrollTransform.localScale.x + 0.5f * ScrollRectWidth;
-		float y = (float)(-(float)gridCell.y) * m_gridCellHeight * m_scrollTransform.localScale.y;
+		float y = -(float)gridCell.y * m_gridCellHeight * m_scrollTransform.localScale.y;
 		Vector2 anchoredPosition = new Vector2(x, y);
 		anchoredPosition = GetClampedBackgroundPosition(anchoredPosition);
 		// The drag target is synced to the focus point so FixedUpdate's easing does not pull the
