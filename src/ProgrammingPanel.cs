@@ -450,7 +450,7 @@ public class ProgrammingPanel : MonoBehaviour
 	{
 		get
 		{
-			return 768f * m_aspectRatio;
+			return BaseCameraHeight * m_aspectRatio;
 		}
 	}
 
@@ -910,7 +910,7 @@ public class ProgrammingPanel : MonoBehaviour
 			Vector3 anchoredPosition3D = m_scrollTransform.anchoredPosition3D;
 			// Each fixed step moves a quarter of the remaining distance toward the target, which
 			// eases the pan after a drag or focus.
-			Vector3 anchoredPosition3D2 = Vector3.Lerp(anchoredPosition3D, m_targetScrollTransformPosition, 0.25f);
+			Vector3 anchoredPosition3D2 = Vector3.Lerp(anchoredPosition3D, m_targetScrollTransformPosition, CameraSlack);
 			m_scrollTransform.anchoredPosition3D = anchoredPosition3D2;
 		}
 	}
@@ -1435,7 +1435,7 @@ public class ProgrammingPanel : MonoBehaviour
 	{
 		// The limit of 8 matches MaxCommandCount and the 8 empty-command placeholders made in
 		// Awake.
-		if (m_commandList.Count < 8)
+		if (m_commandList.Count < MaxCommandCount)
 		{
 			CommandButton copy = CommandButton.CreateButton(commandButton.Command);
 			copy.transform.SetParent(m_commandBarTransform, false);
@@ -1497,7 +1497,7 @@ public class ProgrammingPanel : MonoBehaviour
 				dropIndex--;
 			}
 		}
-		else if (m_commandList.Count >= 8)
+		else if (m_commandList.Count >= MaxCommandCount)
 		{
 			loopCommandAtIndex = GetLoopCommandAtIndex(dropIndex);
 			if (!(loopCommandAtIndex != null) || loopCommandAtIndex.StartIndex != dropIndex || loopCommandAtIndex.CommandCount != 0)
@@ -1786,7 +1786,7 @@ public class ProgrammingPanel : MonoBehaviour
 		// range -1476 to 0.
 		float minX = 0f - (m_backgroundWidth * localScale.x - ScrollRectWidth);
 		// 614.4 is ScrollRectHeight. The upper y limit of 15 is CameraClampVerticalPadding.
-		float minY = 0f - (m_backgroundHeight * localScale.y - 614.4f);
+		float minY = 0f - (m_backgroundHeight * localScale.y - ScrollRectHeight);
 		if (newPosition.x < minX)
 		{
 			newPosition.x = minX;
@@ -1799,9 +1799,9 @@ public class ProgrammingPanel : MonoBehaviour
 		{
 			newPosition.y = minY;
 		}
-		else if (newPosition.y > 15f)
+		else if (newPosition.y > CameraClampVerticalPadding)
 		{
-			newPosition.y = 15f;
+			newPosition.y = CameraClampVerticalPadding;
 		}
 		return newPosition;
 	}
@@ -1847,7 +1847,7 @@ public class ProgrammingPanel : MonoBehaviour
 
 	public void InvokeLoopBrackets()
 	{
-		if (m_commandList.Count < 8)
+		if (m_commandList.Count < MaxCommandCount)
 		{
 			m_loopImage.sprite = m_loopOnSprite;
 			GameObject loopObject = (GameObject)UnityEngine.Object.Instantiate(m_loopPrefab);
