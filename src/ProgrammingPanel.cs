@@ -910,8 +910,7 @@ public class ProgrammingPanel : MonoBehaviour
 			Vector3 anchoredPosition3D = m_scrollTransform.anchoredPosition3D;
 			// Each fixed step moves a quarter of the remaining distance toward the target, which
 			// eases the pan after a drag or focus.
-			Vector3 anchoredPosition3D2 = Vector3.Lerp(anchoredPosition3D, m_targetScrollTransformPosition, CameraSlack);
-			m_scrollTransform.anchoredPosition3D = anchoredPosition3D2;
+			m_scrollTransform.anchoredPosition3D = Vector3.Lerp(anchoredPosition3D, m_targetScrollTransformPosition, CameraSlack);
 		}
 	}
 
