@@ -95,7 +95,7 @@ public class LoopCommand : UnityEngine.MonoBehaviour {
         m_startIndex = m_programmingPanel.CommandList.Count;
         m_commandCount = 0;
         // The layout is deferred a short moment, not done inside OnEnable.
-        base.Invoke("UpdateDisplay", 0.01f);
+        Invoke("UpdateDisplay", 0.01f);
     }
 
     private void OnDisable() {

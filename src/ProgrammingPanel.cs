@@ -282,7 +282,7 @@ public class ProgrammingPanel : MonoBehaviour
 		}
 	}
 
-	public LoopCommand LoopCommandSingle
+	public LoopCommand CurrentLoopCommand
 	{
 		get
 		{
@@ -574,11 +574,11 @@ public class ProgrammingPanel : MonoBehaviour
 			m_backgroundHeight = gameImage.Height;
 		}
 		ArrayList layers = (ArrayList)levelHashtable["layers"];
-		for (int j = 0; j < layers.Count; j++)
+		for (int i = 0; i < layers.Count; i++)
 		{
 			// Layer objects are found later by name with GetLayerByName, so the names in "layers"
 			// must match the "layer" values in the data.
-			GameObject layerObject = new GameObject((string)layers[j]);
+			GameObject layerObject = new GameObject((string)layers[i]);
 			layerObject.transform.SetParent(m_scrollTransform);
 			layerObject.transform.localPosition = Vector3.zero;
 			layerObject.transform.localScale = Vector3.one;
@@ -591,9 +591,9 @@ public class ProgrammingPanel : MonoBehaviour
 		m_gridStartWorldY = (float)(double)levelHashtable["gridStartWorldY"];
 		IntVector2 puppyStartPos = new IntVector2((int)(double)levelHashtable["puppyStartCellX"], (int)(double)levelHashtable["puppyStartCellY"]);
 		ArrayList gameObjectList = (ArrayList)levelHashtable["gameObjects"];
-		for (int k = 0; k < gameObjectList.Count; k++)
+		for (int i = 0; i < gameObjectList.Count; i++)
 		{
-			Hashtable objectData = (Hashtable)gameObjectList[k];
+			Hashtable objectData = (Hashtable)gameObjectList[i];
 			string objectFilename = (string)objectData["filename"];
 			float x = (float)(double)objectData["x"];
 			float y = (float)(double)objectData["y"];
@@ -601,9 +601,9 @@ public class ProgrammingPanel : MonoBehaviour
 			InstantiateGameObject(objectFilename, x, y, objectLayer);
 		}
 		ArrayList imageList = (ArrayList)levelHashtable["images"];
-		for (int l = 0; l < imageList.Count; l++)
+		for (int i = 0; i < imageList.Count; i++)
 		{
-			Hashtable imageData = (Hashtable)imageList[l];
+			Hashtable imageData = (Hashtable)imageList[i];
 			string imageFilename = (string)imageData["filename"];
 			float imageX = (float)(double)imageData["x"];
 			float imageY = (float)(double)imageData["y"];
@@ -617,9 +617,9 @@ public class ProgrammingPanel : MonoBehaviour
 		List<Cell> cells = new List<Cell>(count);
 		int maxCellX = 0;
 		int maxCellY = 0;
-		for (int m = 0; m < count; m++)
+		for (int i = 0; i < count; i++)
 		{
-			Hashtable cellData = (Hashtable)cellDataList[m];
+			Hashtable cellData = (Hashtable)cellDataList[i];
 			CellType cellType = (CellType)Enum.Parse(typeof(CellType), (string)cellData["type"]);
 			IntVector2 cellPosition = new IntVector2((int)(double)cellData["x"], (int)(double)cellData["y"]);
 			Vector2 worldPosition = GetWorldPositionFromGrid(cellPosition);
@@ -780,7 +780,7 @@ public class ProgrammingPanel : MonoBehaviour
 		FocusCameraOnGridCell(firstFocusCell, 0f);
 		var fingerPrefab = Resources.Load("AnimatedFinger") as GameObject;
 		m_finger = ((GameObject)UnityEngine.Object.Instantiate(fingerPrefab)).GetComponent<RectTransform>();
-		m_finger.SetParent(base.transform);
+		m_finger.SetParent(transform);
 		m_finger.localPosition = Vector3.zero;
 		m_finger.localScale = Vector3.one;
 		m_finger.gameObject.SetActive(false);
@@ -807,7 +807,7 @@ public class ProgrammingPanel : MonoBehaviour
 		}
 		if (TutorialLevel >= 0)
 		{
-			m_techSpawner = base.gameObject.AddComponent<PuppyProgrammingTechSpawner>();
+			m_techSpawner = gameObject.AddComponent<PuppyProgrammingTechSpawner>();
 		}
 	}
 
@@ -952,7 +952,7 @@ public class ProgrammingPanel : MonoBehaviour
 			for (int i = 0; i < count; i++)
 			{
 				CommandButton commandButton = m_commandButtons[i];
-				if (!(commandButton == null))
+				if (commandButton != null)
 				{
 					CanvasGroup canvasGroup = commandButton.GetComponent<CanvasGroup>();
 					if (CommandsAllowed == null || CommandsAllowed.Contains(commandButton.Command))
@@ -971,7 +971,7 @@ public class ProgrammingPanel : MonoBehaviour
 			for (int j = 0; j < count; j++)
 			{
 				CommandButton commandButton = m_commandList[j];
-				if (!(commandButton == null))
+				if (commandButton != null)
 				{
 					CanvasGroup canvasGroup = commandButton.GetComponent<CanvasGroup>();
 					if (ProgramModificationAllowed)
@@ -1253,7 +1253,7 @@ public class ProgrammingPanel : MonoBehaviour
 
 	private void OnGamePause()
 	{
-		GameObjectAnimationUtil.PauseAllChildAnimations(base.transform);
+		GameObjectAnimationUtil.PauseAllChildAnimations(transform);
 		if (m_scrollTween != null)
 		{
 			m_scrollTween.pause();
@@ -1263,7 +1263,7 @@ public class ProgrammingPanel : MonoBehaviour
 
 	private void OnGameUnpause()
 	{
-		GameObjectAnimationUtil.ResumeAllChildAnimations(base.transform);
+		GameObjectAnimationUtil.ResumeAllChildAnimations(transform);
 		if (m_scrollTween != null)
 		{
 			m_scrollTween.resume();
@@ -1300,7 +1300,7 @@ public class ProgrammingPanel : MonoBehaviour
 		VoManager.Instance.StopAllVo();
 		TransitionPanel.DoTransition(delegate
 		{
-			PanelManager.Instance.SwitchPanel(base.gameObject, "ChapterSelectPanel");
+			PanelManager.Instance.SwitchPanel(gameObject, "ChapterSelectPanel");
 			CluebookPanel.ShowCluebookAtProgrammingTab();
 		});
 	}
@@ -1499,7 +1499,7 @@ public class ProgrammingPanel : MonoBehaviour
 		else if (m_commandList.Count >= MaxCommandCount)
 		{
 			loopCommandAtIndex = GetLoopCommandAtIndex(dropIndex);
-			if (!(loopCommandAtIndex != null) || loopCommandAtIndex.StartIndex != dropIndex || loopCommandAtIndex.CommandCount != 0)
+			if (loopCommandAtIndex == null || loopCommandAtIndex.StartIndex != dropIndex || loopCommandAtIndex.CommandCount != 0)
 			{
 				OnEndCommandButtonDrag(commandButton);
 				UnityEngine.Object.Destroy(commandButton.gameObject);
@@ -1665,8 +1665,8 @@ public class ProgrammingPanel : MonoBehaviour
 	{
 		// The loop state is set up before index 0 is run, so a loop that starts at the first slot
 		// gets its repeats just like one entered later through IncrementProcessCommandList.
-		LoopCommandSingle = GetLoopCommandAtIndex(0);
-		LoopsRemaining = ((LoopCommandSingle != null) ? (LoopCommandSingle.LoopCount - 1) : 0);
+		CurrentLoopCommand = GetLoopCommandAtIndex(0);
+		LoopsRemaining = ((CurrentLoopCommand != null) ? (CurrentLoopCommand.LoopCount - 1) : 0);
 		int i = 0;
 		while (i < CommandList.Count)
 		{
@@ -1753,7 +1753,7 @@ public class ProgrammingPanel : MonoBehaviour
 		TransitionPanel.DoTransition(delegate
 		{
 			GameStateManager.Instance.Save();
-			PanelManager.Instance.SwitchPanel(base.gameObject, "ChapterSelectPanel");
+			PanelManager.Instance.SwitchPanel(gameObject, "ChapterSelectPanel");
 			PanelManager.Instance.AddPanel("CluebookPanel");
 		});
 	}
@@ -1774,7 +1774,7 @@ public class ProgrammingPanel : MonoBehaviour
 	{
 		// Stars count toward the recap only on chapter levels, and tutorials report 0.
 		ProgrammingRecapPanel.Display((TutorialLevel == -1) ? m_starsCollectedCount : 0);
-		PanelManager.Instance.RemovePanel(base.gameObject);
+		PanelManager.Instance.RemovePanel(gameObject);
 	}
 
 	private Vector2 GetClampedBackgroundPosition(Vector2 newPosition)
@@ -1784,7 +1784,6 @@ public class ProgrammingPanel : MonoBehaviour
 		// right of 0. For example, 2000 wide at scale 1.25 in a 1024-wide view clamps x to the
 		// range -1476 to 0.
 		float minX = 0f - (m_backgroundWidth * localScale.x - ScrollRectWidth);
-		// 614.4 is ScrollRectHeight. The upper y limit of 15 is CameraClampVerticalPadding.
 		float minY = 0f - (m_backgroundHeight * localScale.y - ScrollRectHeight);
 		if (newPosition.x < minX)
 		{

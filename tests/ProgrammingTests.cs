@@ -388,7 +388,7 @@ public class ProgrammingRuleTests : IClassFixture<ProgrammingRuleTests.Level>
 		m_panel.LoopCommand.CommandCount = 2;
 		m_panel.LoopCommand.IncrementLoop();
 		m_panel.LoopCommand.IncrementLoop();
-		m_panel.LoopCommandSingle = m_panel.GetLoopCommandAtIndex(0);
+		m_panel.CurrentLoopCommand = m_panel.GetLoopCommandAtIndex(0);
 		m_panel.LoopsRemaining = 0;
 		var steps = new System.Collections.Generic.List<int> { 0 };
 		for (int i = 0; i < m_panel.CommandList.Count; steps.Add(i))
