@@ -192,13 +192,13 @@ public class ProgrammingPanel : MonoBehaviour
 
 	private List<CommandButton> m_commandButtons;
 
-	private List<LoopCommand> m_loopCommands = new List<LoopCommand>(8);
+	private List<LoopCommand> m_loopCommands = new List<LoopCommand>(MaxCommandCount);
 
 	private List<Command> m_commandsToIntroduce;
 
 	private PuppyProgrammingTechSpawner m_techSpawner;
 
-	private RectTransform[] m_emptyCommands = new RectTransform[8];
+	private RectTransform[] m_emptyCommands = new RectTransform[MaxCommandCount];
 
 	private CommandButton m_draggedButton;
 
